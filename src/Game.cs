@@ -203,17 +203,25 @@ public class Game : MonoBehaviour
 
     private void LocalNotificationsSetup()
     {
-
+        UnityEngine.iOS.NotificationServices.RegisterForNotifications(UnityEngine.iOS.NotificationType.Alert | UnityEngine.iOS.NotificationType.Badge | UnityEngine.iOS.NotificationType.Sound);
     }
 
     private void LocalNotificationsGameGainedFocus()
     {
-
+        UnityEngine.iOS.NotificationServices.CancelAllLocalNotifications();
+        UnityEngine.iOS.NotificationServices.ClearLocalNotifications();
     }
     
     private void LocalNotificationsGameLostFocus()
     {
-
+        // One reminder a day after the player leaves; regaining focus cancels it.
+        if(GameData.instance.notificationsEnabled)
+        {
+            UnityEngine.iOS.LocalNotification notification = new UnityEngine.iOS.LocalNotification();
+            notification.fireDate = System.DateTime.Now.AddDays(1);
+            notification.alertBody = EMLocalizedText.Get("[NOTIFICATION_REMINDER]");
+            UnityEngine.iOS.NotificationServices.ScheduleLocalNotification(notification);
+        }
     }
 
     public void PlayButtonSFX()

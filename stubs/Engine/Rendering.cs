@@ -1,0 +1,162 @@
+// Stand-in for Unity's rendering (UnityEngine.Renderer, SpriteRenderer, MeshRenderer, MeshFilter, Mesh, Material, LineRenderer, ParticleSystem, Sprite): nothing is drawn, values are held.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Renderer : Component
+	{
+		Material mMaterial;
+		Material mSharedMaterial;
+
+		public bool enabled { get; set; } = true;
+		public int sortingOrder { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+
+		// The renderer's own copy, made on first use as in Unity.
+		public Material material
+		{
+			get => mMaterial ?? (mMaterial = mSharedMaterial == null ? new Material() : new Material(mSharedMaterial));
+			set => mMaterial = value;
+		}
+
+		public Material sharedMaterial
+		{
+			get => mMaterial ?? mSharedMaterial;
+			set { mSharedMaterial = value; mMaterial = null; }
+		}
+
+		// Inside the main camera's view, from the renderer's position.
+		public bool isVisible
+		{
+			get
+			{
+				Camera camera = Camera.main;
+				if (!enabled || !gameObject.activeInHierarchy || camera == null)
+				{
+					return false;
+				}
+				Vector3 p = camera.WorldToViewportPoint(transform.position);
+				return p.x >= 0 && p.x <= 1 && p.y >= 0 && p.y <= 1;
+			}
+		}
+	}
+
+	public class SpriteRenderer : Renderer
+	{
+		public Sprite sprite { get; set; }
+		public Color color { get; set; } = Color.white;
+		public bool flipX { get; set; }
+	}
+
+	public class MeshRenderer : Renderer
+	{
+	}
+
+	public class MeshFilter : Component
+	{
+		Mesh mMesh;
+
+		// Like Unity, `mesh` gives this filter its own instance (a clone's filter copies the shared one).
+		public Mesh mesh
+		{
+			get
+			{
+				if (mMesh == null || mMesh.mOwner != this)
+				{
+					mMesh = mMesh == null ? new Mesh() : new Mesh(mMesh);
+					mMesh.mOwner = this;
+				}
+				return mMesh;
+			}
+			set => mMesh = value;
+		}
+
+		public Mesh sharedMesh { get => mMesh; set => mMesh = value; }
+	}
+
+	public class Mesh : Object
+	{
+		internal MeshFilter mOwner;
+
+		public Vector3[] vertices { get; set; } = new Vector3[0];
+		public int[] triangles { get; set; } = new int[0];
+		public Vector2[] uv { get; set; } = new Vector2[0];
+		public Color[] colors { get; set; } = new Color[0];
+		public int vertexCount => vertices.Length;
+
+		public Mesh()
+		{
+		}
+
+		internal Mesh(Mesh source)
+		{
+			vertices = (Vector3[])source.vertices.Clone();
+			triangles = (int[])source.triangles.Clone();
+			uv = (Vector2[])source.uv.Clone();
+			colors = (Color[])source.colors.Clone();
+		}
+
+		public void Clear()
+		{
+			vertices = new Vector3[0];
+			triangles = new int[0];
+			uv = new Vector2[0];
+			colors = new Color[0];
+		}
+
+		public void RecalculateBounds()
+		{
+		}
+	}
+
+	public class Material : Object
+	{
+		Dictionary<string, Color> mColors = new Dictionary<string, Color>();
+
+		public Material()
+		{
+		}
+
+		public Material(Material source)
+		{
+			name = source.name;
+			mColors = new Dictionary<string, Color>(source.mColors);
+		}
+
+		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+
+		// An unset colour reads as white, the default tint.
+		public Color GetColor(string propertyName) => mColors.TryGetValue(propertyName, out Color c) ? c : Color.white;
+		public void SetColor(string propertyName, Color value) => mColors[propertyName] = value;
+	}
+
+	public class LineRenderer : Renderer
+	{
+		Vector3[] mPositions = new Vector3[0];
+
+		public bool useWorldSpace { get; set; } = true;
+		public Color startColor { get; private set; } = Color.white;
+		public Color endColor { get; private set; } = Color.white;
+		public float startWidth { get; private set; } = 1;
+		public float endWidth { get; private set; } = 1;
+		public int positionCount => mPositions.Length;
+
+		public void SetVertexCount(int count) => Array.Resize(ref mPositions, Math.Max(0, count));
+		public void SetPosition(int index, Vector3 position) => mPositions[index] = position;
+		public Vector3 GetPosition(int index) => mPositions[index];
+		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
+		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+	}
+
+	public class ParticleSystem : Component
+	{
+		public bool isPlaying { get; private set; }
+		public void Play() => isPlaying = true;
+		public void Stop() => isPlaying = false;
+	}
+
+	public class Sprite : Object
+	{
+	}
+}
