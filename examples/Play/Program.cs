@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Typed commands, one a line: wait N, tap X Y, key NAME, focus off|on, press OBJECT METHOD [ARG],
-/// scroll OBJECT DX, status. Run gives the text to print.
+/// scroll OBJECT DX, login, status. Run gives the text to print.
 /// </summary>
 public static class Commands
 {
@@ -37,7 +37,8 @@ public static class Commands
 				{
 					return "no active object: " + w[1];
 				}
-				target.SendMessage(w[2], w.Length == 4 ? w[3] : null);
+				// A button's argument: true/false as a bool (a toggle), else the text.
+				target.SendMessage(w[2], w.Length == 4 ? (bool.TryParse(w[3], out bool on) ? on : w[3]) : null);
 				break;
 			case "scroll" when w.Length == 3 && Number(w[2], out a):
 				if (target == null)
@@ -45,6 +46,10 @@ public static class Commands
 					return "no active object: " + w[1];
 				}
 				target.transform.localPosition += new Vector3(a, 0, 0);
+				break;
+			case "login" when w.Length == 1:
+				// The player's Game Center sign-in (the game's own button is not in the scripts).
+				EMGameCenterService.instance.Login();
 				break;
 			case "status" when w.Length == 1:
 				return Status();
@@ -74,11 +79,26 @@ public static class Commands
 		if (director != null)
 		{
 			Vector3 p = director.avatar.transform.position;
-			s.AppendLine("avatar: (" + F(p.x) + ", " + F(p.y) + ")" + (director.avatar.GetComponent<Avatar>().eaten ? " eaten" : ""));
+			Avatar a = director.avatar.GetComponent<Avatar>();
+			s.AppendLine("avatar: (" + F(p.x) + ", " + F(p.y) + ") wears " + a.avatarSprite.sprite.name + ", " + a.launcherSprite.sprite.name + (a.eaten ? " eaten" : ""));
+			// Flight: launcher aim and kick, rockets in flight, camera; the enemies' clock.
+			Vector3 c = Camera.main.transform.position;
+			s.AppendLine("flight: launcher " + F(a.rocketLauncher.transform.eulerAngles.z) + " deg, kick " + F(Mathf.Abs(a.launcherSprite.transform.localPosition.x)) + ", rockets " + a.rocketPool.GetComponentsInChildren<Rocket>().Length + ", camera (" + F(c.x) + ", " + F(c.y) + "), enemy time x" + EnemyTime.multiplier.ToString("0.####", CultureInfo.InvariantCulture));
+			List<string> chasers = new List<string>();
+			foreach (Chaser chaser in director.enemyContainer.GetComponentsInChildren<Chaser>())
+			{
+				Beam b = chaser.GetComponentInChildren<Beam>();
+				chasers.Add("(" + F(chaser.transform.position.x) + ", " + F(chaser.transform.position.y) + ")" + (chaser.warningLine.activeSelf ? " warning" : "") + (b != null ? " beam " + F(b.boxCollider.size.x) + " long, " + b.GetComponent<MeshFilter>().mesh.vertexCount + " vertices" : ""));
+			}
+			if (chasers.Count > 0)
+			{
+				s.AppendLine("chasers: " + string.Join("; ", chasers));
+			}
 		}
 		if (data != null)
 		{
-			s.AppendLine("score: " + data.score + "  high score: " + data.highScore + "  coins: " + data.coins);
+			s.AppendLine("score: " + data.score + "  high score: " + data.highScore + "  coins: " + data.coins + " (" + data.coinsThisRun + " this run)");
+			s.AppendLine("tunables: costs " + GameData.kCommonCost + " " + GameData.kUncommonCost + " " + GameData.kRareCost + " " + GameData.kRerollCost + "  video reward " + GameData.kVideoReward + "  difficulty cap " + F(GameData.kDifficultyCap) + " +" + GameData.kDifficultyIncrease.ToString(CultureInfo.InvariantCulture) + "  unlocked " + GameData.kKukuUnlocked + "  test mode " + DailyMission.testMode);
 		}
 		if (GameplayUI.instance != null)
 		{
@@ -112,6 +132,34 @@ public static class Commands
 				list.Add(kind.Key + " " + kind.Value);
 			}
 			s.AppendLine("enemies: " + (list.Count > 0 ? string.Join(", ", list) : "none") + "  coins present: " + coins);
+			int segments = 0;
+			float length = 0;
+			LineRenderer[] bolts = director.lightningContainer.GetComponentsInChildren<LineRenderer>();
+			foreach (LineRenderer bolt in bolts)
+			{
+				segments += bolt.positionCount - 1;
+				length += Vector3.Distance(bolt.GetPosition(0), bolt.GetPosition(bolt.positionCount - 1));
+			}
+			s.AppendLine("low performance: " + Game.instance.lowPerformance + "  lightning: " + bolts.Length + " bolts, " + segments + " segments over " + F(length) + " units (" + F(length / Math.Max(1, segments)) + " each)");
+			// Wall shooters (both warning lines, beam), sandworms and their alert, loops, the background avatar.
+			List<string> shooters = new List<string>();
+			foreach (BeamCannon cannon in director.enemyContainer.GetComponentsInChildren<BeamCannon>())
+			{
+				shooters.Add("(" + F(cannon.transform.position.x) + ", " + F(cannon.transform.position.y) + ")" + (cannon.warningLines[0].activeSelf && cannon.warningLines[1].activeSelf ? " warning" : "") + (cannon.GetComponentInChildren<Beam>() != null ? " beam" : ""));
+			}
+			s.Append(shooters.Count > 0 ? "wall shooters: " + string.Join("; ", shooters) + "\n" : "");
+			GameObject alert = director.snakeAlert.gameObject;
+			s.Append("sandworms: alert " + (!alert.activeSelf ? "off" : alert.GetComponent<Image>().color.g > 0 ? "on" : "imminent") + ", charging:");
+			foreach (Sandworm worm in director.wormContainer.GetComponentsInChildren<Sandworm>())
+			{
+				s.Append(worm.Charging() ? " " + worm.name + " at (" + F(worm.transform.position.x) + ", " + F(worm.transform.position.y) + ")" : "");
+			}
+			s.Append("\nloops: " + data.numLoopsThisRun + " (record " + data.maxLoops + ", height " + F(data.maxHeight) + ")" + (director.finishLine.activeSelf ? ", finish line at " + F(director.finishLine.transform.position.y) : "") + (Game.instance.looping ? ", looping" : ""));
+			foreach (Avatar other in UnityEngine.Object.FindObjectsOfType<Avatar>())
+			{
+				s.Append(other.aiControlled ? "  background avatar: (" + F(other.transform.position.x) + ", " + F(other.transform.position.y) + ") launcher " + F(other.rocketLauncher.transform.eulerAngles.z) + " deg, " + other.backgroundRocketPool.GetComponentsInChildren<Rocket>().Length + " rockets" + (other.eaten ? " eaten" : "") : "");
+			}
+			s.AppendLine();
 		}
 		if (data != null)
 		{
@@ -121,13 +169,47 @@ public static class Commands
 				string text = EMLocalizedText.Get(mission.descriptionKey);
 				s.AppendLine("  " + mission.progressKey + ": " + (text.Contains("{") ? string.Format(text, mission.target, mission.progress) : text));
 			}
+			// Active missions (* achievement, ! complete), as a missions screen would list them.
+			s.Append("active missions:");
+			foreach (DailyMission m in DailyMissionRegistry.instance.missions)
+			{
+				s.Append(m.isActive ? " " + m.progressKey + (m.IsAchievement() ? "*" : "") + " " + m.progress + "/" + m.target + (m.isComplete ? "!" : "") : "");
+			}
+			s.AppendLine(data.newDailies ? "  (new dailies)" : "");
 		}
+		// Customize lists: > snapped cell, (grey) locked, (highlight) the chosen one; then other images.
+		HashSet<Transform> cells = new HashSet<Transform>();
+		foreach (ScrollRectSnapper list in UnityEngine.Object.FindObjectsOfType<ScrollRectSnapper>())
+		{
+			if (list.gameObject.activeInHierarchy)
+			{
+				List<string> names = new List<string>();
+				foreach (Transform cell in list.content)
+				{
+					cells.Add(cell);
+					Image image = cell.GetComponent<Image>();
+					names.Add((cell.gameObject == list.snappedObject ? ">" : "") + image.sprite.name + (image.color.a < 1 ? " (grey)" : "") + (list.transform.parent.Find("Highlight").position == cell.position ? " (highlight)" : ""));
+				}
+				s.AppendLine("list " + list.content.name + ": " + string.Join(", ", names));
+			}
+		}
+		List<string> images = new List<string>();
+		foreach (Image image in UnityEngine.Object.FindObjectsOfType<Image>())
+		{
+			if (image.gameObject.activeInHierarchy && image.sprite != null && !cells.Contains(image.transform))
+			{
+				images.Add("[" + image.name + "] " + image.sprite.name);
+			}
+		}
+		s.AppendLine("images: " + string.Join(", ", images));
 		s.AppendLine("texts:");
 		foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
 		{
 			if (text.gameObject.activeInHierarchy && !string.IsNullOrEmpty(text.text))
 			{
-				s.AppendLine("  [" + text.name + "] " + text.text.Replace("\n", " / "));
+				// A text scrolling in a mask (the credits): where it is.
+				RectMask2D mask = text.transform.parent?.GetComponent<RectMask2D>();
+				s.AppendLine("  [" + text.name + "] " + text.text.Replace("\n", " / ") + (mask != null ? "  (y " + F(text.transform.localPosition.y) + " in a mask " + F(mask.rectTransform.sizeDelta.y) + " high)" : ""));
 			}
 		}
 		return s.ToString().TrimEnd();
@@ -139,6 +221,11 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		Scenes.Register();
+		string[] size = (Environment.GetEnvironmentVariable("SCREEN_SIZE") ?? "").Split('x');
+		if (size.Length == 2)
+		{
+			Host.SetScreenSize(int.Parse(size[0]), int.Parse(size[1]));
+		}
 		Host.Start("Boot");
 		TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
 		string line;

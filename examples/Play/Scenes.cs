@@ -289,7 +289,8 @@ public static class Scenes
 
 		MakeMenu(canvas.transform, "MenuPause", true, "[PAUSED]");
 		MakeMenu(canvas.transform, "MenuDefeat", true, "[GAME_OVER]");
-		MakeMenu(canvas.transform, "MenuUnlock", true, "[UNLOCK]");
+		// A label whose key has no text yet: it keeps the scene's text and logs the key once.
+		Label("Info", MakeMenu(canvas.transform, "MenuUnlock", true, "[UNLOCK]").transform, "Unlock with coins", "[UNLOCK_INFO]").GetComponent<Localized>().updateTime = Localized.LocalizedUpdateTime.Awake;
 
 		go = MakeMenu(canvas.transform, "MenuMissionComplete", true, "[MISSION_COMPLETE]", typeof(MissionCompleteDialog), typeof(SimpleDialog));
 		Localized description = Label("Description", go.transform, "", "[MISSION_COMPLETE]").GetComponent<Localized>();
@@ -339,7 +340,7 @@ public static class Scenes
 		customize.selectButton = Off(Button("SelectButton", go.transform, null, -200));
 		customize.unlockButton = Button("UnlockButton", go.transform, "[UNLOCK]", -250);
 		customize.unlockSmallButton = Off(Button("UnlockSmallButton", go.transform, "[UNLOCK]", -250));
-		customize.infoButton = Off(Button("InfoButton", go.transform, null, -300));
+		customize.infoButton = Off(Button("InfoButton", go.transform, "[INFO]", -300));
 
 		// The director, wired to everything above.
 		LevelDirector director = Make("Scene", null, typeof(LevelDirector)).GetComponent<LevelDirector>();

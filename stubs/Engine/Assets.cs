@@ -240,7 +240,14 @@ namespace UnityEngine
 			}
 		}
 
-		public void Stop() => isPlaying = false;
+		public void Stop()
+		{
+			if (isPlaying)
+			{
+				Console.Out.WriteLine("Audio: stop " + clip.name);
+			}
+			isPlaying = false;
+		}
 
 		public void PlayOneShot(AudioClip effect)
 		{
