@@ -12,10 +12,10 @@ namespace UnityEngine.Purchasing
 		public static bool nextPurchaseSucceeds;
 	}
 
-	public enum ProductType { Consumable, NonConsumable, Subscription }
-	public enum PurchaseProcessingResult { Complete, Pending }
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+	public enum ProductType { NonConsumable }
+	public enum PurchaseProcessingResult { Complete }
+	public enum PurchaseFailureReason { PaymentDeclined }
+	public enum InitializationFailureReason { NoProductsAvailable }
 
 	public interface IStoreListener
 	{
@@ -28,7 +28,6 @@ namespace UnityEngine.Purchasing
 	public interface IStoreController
 	{
 		ProductCollection products { get; }
-		void InitiatePurchase(Product product);
 		void InitiatePurchase(string productId);
 	}
 
@@ -89,7 +88,6 @@ namespace UnityEngine.Purchasing
 	{
 		internal Product[] mAll;
 
-		public Product[] all => mAll;
 		public Product WithID(string id) => mAll.FirstOrDefault(p => p.definition.id == id);
 	}
 

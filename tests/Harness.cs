@@ -41,6 +41,22 @@ public static class Harness
 		get { return GameObject.Find("Avatar").GetComponent<Avatar>(); }
 	}
 
+	// What the game prints while the action runs.
+	public static string Output(Action action)
+	{
+		TextWriter old = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try { action(); } finally { Console.SetOut(old); }
+		return output.ToString();
+	}
+
+	// What the game prints while the commands run as examples/Play runs them.
+	public static string Output(params string[] commands)
+	{
+		return Output(() => Array.ForEach(commands, c => Commands.Run(c)));
+	}
+
 	// Runs a command as examples/Play does and returns its output.
 	public static string Run(string line)
 	{

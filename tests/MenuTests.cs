@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -18,25 +17,6 @@ public class MenuTests
 	{
 		Harness.Run("scroll " + content + " " + dx);
 		Harness.Run("wait 30");
-	}
-
-	static string Output(params string[] commands)
-	{
-		TextWriter old = Console.Out;
-		StringWriter w = new StringWriter();
-		Console.SetOut(w);
-		try
-		{
-			foreach (string c in commands)
-			{
-				Harness.Run(c);
-			}
-		}
-		finally
-		{
-			Console.SetOut(old);
-		}
-		return w.ToString();
 	}
 
 	static string SelectText(MenuCustomize c)
@@ -89,7 +69,7 @@ public class MenuTests
 		GameData.instance.UnlockLauncher(3);
 		MenuCustomize c = Open("Character");
 		Scroll("CharacterContent", -360);
-		Assert.Contains("CharacterChosenInCustomize {identifier=3}", Output("press MenuCustomize OnSelectPressed"));
+		Assert.Contains("CharacterChosenInCustomize {identifier=3}", Harness.Output("press MenuCustomize OnSelectPressed"));
 		Harness.Run("press MenuCustomize OnBackPressed");
 		Harness.Run("press MenuCustomize OnLauncherPressed");
 		Scroll("LauncherContent", 120);
@@ -111,7 +91,7 @@ public class MenuTests
 		MenuCustomize c = Open("Character");
 		Scroll("CharacterContent", -120);
 		Assert.Equal("$0.99", SelectText(c));
-		string log = Output("press MenuCustomize OnSelectPressed");
+		string log = Harness.Output("press MenuCustomize OnSelectPressed");
 		Assert.Contains("PurchaseCharacterStarted {identifier=1}", log);
 		Assert.False(GameData.instance.IsCharacterUnlocked(1));
 		Assert.Equal(0, GameData.instance.chosenCharacter);
@@ -154,7 +134,7 @@ public class MenuTests
 		Harness.Run("press MenuCustomize OnInfoPressed");
 		SimpleDialog d = GameObject.Find("MenuDialogOK").GetComponent<SimpleDialog>();
 		Assert.Equal("<color=green>Hopper</color> is a guest star from <color=red>Cloud Hopper</color> by <color=green>Example Arcade</color>. Take a look?", d.text.text);
-		Assert.Contains("OpenURL: https://www.example.com/cloud-hopper", Output("press MenuDialogOK OnButtonPressed OK"));
+		Assert.Contains("OpenURL: https://www.example.com/cloud-hopper", Harness.Output("press MenuDialogOK OnButtonPressed OK"));
 		Assert.True(c.characterSelect.activeInHierarchy);
 		Assert.Equal(-240, c.characterContentRect.localPosition.x, 0);
 		Assert.Equal("Hopper", c.title.text);
@@ -180,7 +160,7 @@ public class MenuTests
 		Assert.Equal(-299.4f, credits.localPosition.y, 1);
 		Harness.Run("wait 450");
 		Assert.True(credits.localPosition.y < -550);
-		string log = Output("press MenuCredits OnFacebookPressed", "press MenuCredits OnTwitterPressed", "press MenuCredits OnTumblrPressed", "press MenuCredits OnClosePressed");
+		string log = Harness.Output("press MenuCredits OnFacebookPressed", "press MenuCredits OnTwitterPressed", "press MenuCredits OnTumblrPressed", "press MenuCredits OnClosePressed");
 		Assert.Contains("OpenURL: https://www.facebook.com/examplestudio/", log);
 		Assert.Contains("OpenURL: https://twitter.com/exampledev", log);
 		Assert.Contains("OpenURL: http://examplestudio.example", log);
@@ -213,7 +193,7 @@ public class MenuTests
 		Assert.Equal("Paused", GameObject.Find("Title").GetComponent<Text>().text);
 		Harness.Run("press Canvas OpenPreviousMenu");
 
-		Assert.Contains("Error: String key missing: [UNLOCK_INFO]", Output("press Canvas ShowMenu MenuUnlock"));
+		Assert.Contains("Error: String key missing: [UNLOCK_INFO]", Harness.Output("press Canvas ShowMenu MenuUnlock"));
 		Assert.Equal("Unlock with coins", GameObject.Find("Info").GetComponent<Text>().text);
 		Harness.Run("press Canvas OpenPreviousMenu");
 
@@ -229,7 +209,7 @@ public class MenuTests
 		Assert.Equal("Destroy 10 chasers (5/10)", text.text);
 
 		label.dataSource = GameplayUI.instance.gameObject;
-		Assert.Contains("Data source does not implement ILocalizedDataSource: Canvas", Output("wait 1"));
+		Assert.Contains("Data source does not implement ILocalizedDataSource: Canvas", Harness.Output("wait 1"));
 		Assert.Equal("Destroy {0} chasers ({1}/{0})", text.text);
 	}
 
@@ -252,10 +232,10 @@ public class MenuTests
 		AudioSource music = GameObject.Find("Game").GetComponentsInChildren<AudioSource>()[0];
 		Assert.True(music.isPlaying);
 		Assert.Equal("Move Forward", music.clip.name);
-		string log = Output("press Game set_musicEnabled false", "press Game set_sfxEnabled false", "press Canvas ShowMenu MenuCustomize");
+		string log = Harness.Output("press Game set_musicEnabled false", "press Game set_sfxEnabled false", "press Canvas ShowMenu MenuCustomize");
 		Assert.False(music.isPlaying);
 		Assert.DoesNotContain("Audio: effect", log);
-		log = Output("press Game set_musicEnabled true", "press Game set_sfxEnabled true", "press MenuCustomize OnClosePressed");
+		log = Harness.Output("press Game set_musicEnabled true", "press Game set_sfxEnabled true", "press MenuCustomize OnClosePressed");
 		Assert.True(music.isPlaying);
 		Assert.Contains("Audio: effect Pop", log);
 

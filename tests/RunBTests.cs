@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -32,15 +31,6 @@ public class RunBTests
 		return g.GetComponent<BeamCannon>();
 	}
 
-	static string Log(Action a)
-	{
-		TextWriter old = Console.Out;
-		StringWriter w = new StringWriter();
-		Console.SetOut(w);
-		try { a(); } finally { Console.SetOut(old); }
-		return w.ToString();
-	}
-
 	[Fact]
 	public void WallShooterTracksFlashesFiresTwiceAndLeavesOrDiesToARocket()
 	{
@@ -56,7 +46,7 @@ public class RunBTests
 		float baseY = 0;
 		int beams = 0, first = 0;
 		bool had = false, flashed = false;
-		string log = Log(() =>
+		string log = Harness.Output(() =>
 		{
 			for (int f = 1; f < 600 && c != null; f++)
 			{
@@ -103,7 +93,7 @@ public class RunBTests
 		a.transform.position = new Vector3(20, 100, 0);
 		Host.Step(1);
 		a.transform.position = pairs[2].transform.position;
-		Assert.Contains("KilledViaEnergyBeam", Log(() => Host.Step(2)));
+		Assert.Contains("KilledViaEnergyBeam", Harness.Output(() => Host.Step(2)));
 		Assert.True(a.eaten && P("Halfsies") == 0);
 	}
 
@@ -155,7 +145,7 @@ public class RunBTests
 		Beam beam = UnityEngine.Object.Instantiate(D.wallShooterPrefab.GetComponent<BeamCannon>().beamPrefab);
 		beam.name = "Beam";
 		beam.transform.position = new Vector3(-60, 0, 0);
-		string log = Log(() => Host.Step(2));
+		string log = Harness.Output(() => Host.Step(2));
 		Assert.True(a.eaten && a.deathScreenDarkener.activeSelf && a.GetComponent<MotionBlur>().enabled && Camera.main.GetComponent<CameraShaker>().shaking);
 		Assert.True(log.Contains("KilledViaBeam") && log.Contains("Powerdown"));
 		Host.Step(70);
@@ -165,7 +155,7 @@ public class RunBTests
 		Assert.NotEmpty(GameObject.Find("MotionBlurPool").GetComponentsInChildren<SpriteRenderer>());
 		Assert.Null(GameObject.Find("MenuMissionComplete"));
 		Assert.Equal(new[] { "EarnPoints", "Halfsies" }, GameData.instance.missionsCompleteThisRun.Select(m => m.progressKey));
-		Assert.Contains("Everyplay", Log(() => Host.Step(30)));
+		Assert.Contains("Everyplay", Harness.Output(() => Host.Step(30)));
 		Assert.True(GameData.instance.highScore == 400 && GameData.instance.lastScore == 400);
 		for (int i = 0; i < 2; i++)
 		{

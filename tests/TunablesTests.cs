@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
@@ -44,10 +43,7 @@ internal static class TunablesServer
 	// Harness.Start, then steps until Game's tunables request has ended; returns what was printed.
 	internal static string StartGame()
 	{
-		TextWriter console = Console.Out;
-		StringWriter output = new StringWriter();
-		Console.SetOut(output);
-		try
+		return Harness.Output(() =>
 		{
 			GameData.kCommonCost = 0;
 			Harness.Start();
@@ -56,12 +52,7 @@ internal static class TunablesServer
 				Thread.Sleep(5);
 				Host.Step(1);
 			}
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		return output.ToString();
+		});
 	}
 
 	class Stop : IDisposable
@@ -143,13 +134,12 @@ public class TunablesTests
 	public void AnalyticEventTakesNameValuePairs()
 	{
 		Harness.Start();
-		TextWriter console = Console.Out;
-		StringWriter output = new StringWriter();
-		Console.SetOut(output);
-		Game.instance.SendAnalyticEventWithParameters("Picked", "level", 3, "mode", "hard");
-		Game.instance.SendAnalyticEventWithParameters("Plain");
-		Console.SetOut(console);
-		Assert.Equal("Analytics: Picked {level=3, mode=hard}\nAnalytics: Plain {}\n", output.ToString());
+		string output = Harness.Output(() =>
+		{
+			Game.instance.SendAnalyticEventWithParameters("Picked", "level", 3, "mode", "hard");
+			Game.instance.SendAnalyticEventWithParameters("Plain");
+		});
+		Assert.Equal("Analytics: Picked {level=3, mode=hard}\nAnalytics: Plain {}\n", output);
 		Assert.Throws<IndexOutOfRangeException>(() => Game.instance.SendAnalyticEventWithParameters("Odd", "level"));
 	}
 }

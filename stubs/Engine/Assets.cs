@@ -11,7 +11,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) => Console.Out.WriteLine(message);
-		public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + message);
 		public static void LogError(object message) => Console.Out.WriteLine("Error: " + message);
 	}
 
@@ -72,7 +71,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) => values[key] = value;
 		public static void SetFloat(string key, float value) => values[key] = value;
 		public static void SetString(string key, string value) => values[key] = value ?? "";
-		public static bool HasKey(string key) => values.ContainsKey(key);
 		public static void DeleteKey(string key) => values.Remove(key);
 		public static void DeleteAll() => values.Clear();
 
@@ -110,16 +108,12 @@ namespace UnityEngine
 	public enum RuntimePlatform
 	{
 		OSXEditor = 0,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
 		LinuxPlayer = 13
 	}
 
 	public static class Application
 	{
 		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-		public static bool isEditor => false;
 		public static void OpenURL(string url) => Console.Out.WriteLine("OpenURL: " + url);
 		public static void CaptureScreenshot(string filename) => Console.Out.WriteLine("CaptureScreenshot: " + filename + " (nothing is drawn, nothing captured)");
 	}
@@ -176,7 +170,6 @@ namespace UnityEngine
 		static Dictionary<string, Object> mLoaded = new Dictionary<string, Object>();
 
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-		public static Object Load(string path) => Load(path, typeof(TextAsset));
 
 		public static Object Load(string path, Type type)
 		{
@@ -220,14 +213,12 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		public float length => 0;
 	}
 
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
-		public float volume { get; set; } = 1;
 		public bool mute { get; set; }
 		public bool isPlaying { get; private set; }
 

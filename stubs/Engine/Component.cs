@@ -1,5 +1,4 @@
 // Stand-in for Unity's engine (UnityEngine.Component, Behaviour, MonoBehaviour, Coroutine): component access, enabled state, coroutines.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -12,10 +11,8 @@ namespace UnityEngine
 		public GameObject gameObject { get { return mGameObject; } }
 		public Transform transform { get { return mGameObject.transform; } }
 		public override string name { get { return mGameObject.name; } set { mGameObject.name = value; } }
-		public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
 		public bool CompareTag(string t) { return mGameObject.tag == t; }
 		public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
 		public T GetComponentInChildren<T>() { return mGameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return mGameObject.GetComponentsInChildren<T>(); }
 		public T GetComponentInParent<T>() { return mGameObject.GetComponentInParent<T>(); }
@@ -39,8 +36,6 @@ namespace UnityEngine
 				if (this is MonoBehaviour) PlayerLoop.Sync(mGameObject);
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return mEnabled && mGameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour

@@ -11,8 +11,6 @@ namespace UnityEngine
 		internal bool mActiveSelf = true, mKeep;
 		Transform mTransform;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
@@ -29,7 +27,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return mActiveSelf; } }
 		public bool activeInHierarchy { get { return mActiveSelf && ((object)mTransform.mParent == null || mTransform.mParent.mGameObject.activeInHierarchy); } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value)
 		{
@@ -54,12 +51,6 @@ namespace UnityEngine
 		{
 			foreach (Component c in mComponents) if (c is T r) return r;
 			return default(T);
-		}
-
-		public Component GetComponent(Type type)
-		{
-			foreach (Component c in mComponents) if (type.IsInstanceOfType(c)) return c;
-			return null;
 		}
 
 		public T GetComponentInChildren<T>()

@@ -11,9 +11,7 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get; private set; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && sTap; }
-		public static bool GetMouseButton(int button) { return button == 0 && sTap; }
 		public static bool GetKeyDown(KeyCode key) { return sKeys.Contains(key); }
-		public static bool GetKey(KeyCode key) { return sKeys.Contains(key); }
 
 		internal static void Tap(float x, float y) { sTapNext = true; sTapAt = new Vector3(x, y, 0); }
 		internal static void Press(KeyCode key) { sKeysNext.Add(key); }
@@ -38,7 +36,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Return = 13, Escape = 27, Space = 32,
 		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
 		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
 		UpArrow = 273, DownArrow, RightArrow, LeftArrow

@@ -27,7 +27,6 @@ namespace UnityEngine
 
 		internal virtual void Renew() { mId = ++sNextId; mDead = false; }
 
-		public static Object Instantiate(Object original) { return Clone(original); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original); }
 		public static void Destroy(Object obj) { PlayerLoop.QueueDestroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { PlayerLoop.QueueDestroy(obj, t); }

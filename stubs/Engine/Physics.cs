@@ -155,8 +155,5 @@ namespace UnityEngine
 		internal Collision(Collider other) { collider = other; }
 
 		public Collider collider { get; private set; }
-		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 	}
 }

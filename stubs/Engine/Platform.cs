@@ -15,7 +15,6 @@ namespace UnityEngine.iOS
 	[Flags]
 	public enum NotificationType
 	{
-		None = 0,
 		Badge = 1,
 		Sound = 2,
 		Alert = 4
@@ -25,8 +24,6 @@ namespace UnityEngine.iOS
 	{
 		public DateTime fireDate { get; set; }
 		public string alertBody { get; set; }
-		public int applicationIconBadgeNumber { get; set; }
-		public string soundName { get; set; }
 	}
 
 	public static class NotificationServices

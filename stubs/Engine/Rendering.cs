@@ -7,23 +7,15 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material mMaterial;
-		Material mSharedMaterial;
 
 		public bool enabled { get; set; } = true;
 		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 
 		// The renderer's own copy, made on first use as in Unity.
 		public Material material
 		{
-			get => mMaterial ?? (mMaterial = mSharedMaterial == null ? new Material() : new Material(mSharedMaterial));
+			get => mMaterial ?? (mMaterial = new Material());
 			set => mMaterial = value;
-		}
-
-		public Material sharedMaterial
-		{
-			get => mMaterial ?? mSharedMaterial;
-			set { mSharedMaterial = value; mMaterial = null; }
 		}
 
 		// Inside the main camera's view, from the renderer's position.
@@ -46,7 +38,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
 	}
 
 	public class MeshRenderer : Renderer
@@ -71,8 +62,6 @@ namespace UnityEngine
 			}
 			set => mMesh = value;
 		}
-
-		public Mesh sharedMesh { get => mMesh; set => mMesh = value; }
 	}
 
 	public class Mesh : Object
@@ -104,10 +93,6 @@ namespace UnityEngine
 			uv = new Vector2[0];
 			colors = new Color[0];
 		}
-
-		public void RecalculateBounds()
-		{
-		}
 	}
 
 	public class Material : Object
@@ -135,7 +120,6 @@ namespace UnityEngine
 	{
 		Vector3[] mPositions = new Vector3[0];
 
-		public bool useWorldSpace { get; set; } = true;
 		public Color startColor { get; private set; } = Color.white;
 		public Color endColor { get; private set; } = Color.white;
 		public float startWidth { get; private set; } = 1;
@@ -151,9 +135,6 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
-		public void Play() => isPlaying = true;
-		public void Stop() => isPlaying = false;
 	}
 
 	public class Sprite : Object

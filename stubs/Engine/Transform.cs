@@ -14,7 +14,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return mPos; } set { mPos = value; } }
 		public Quaternion localRotation { get { return mRot; } set { mRot = value; } }
 		public Vector3 localScale { get { return mScale; } set { mScale = value; } }
-		public Vector3 localEulerAngles { get { return mRot.eulerAngles; } set { mRot = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{
@@ -31,8 +30,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return (object)mParent == null ? mScale : Vector3.Scale(mParent.lossyScale, mScale); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		// Local point of this transform to world space (full TRS chain).
 		internal Vector3 Point(Vector3 p)
