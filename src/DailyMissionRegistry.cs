@@ -92,7 +92,11 @@ public class DailyMissionRegistry : MonoBehaviour
 				PlayerPrefs.SetInt("missionProgress" + i, missions[i].progress);
 			}
 			PlayerPrefs.SetInt("missionComplete" + i, missions[i].isComplete ? 1 : 0);
-			PlayerPrefs.SetInt("missionActive" + i, missions[i].isActive ? 1 : 0);
+			// Test mode's every-daily-active set is not the player's, so it is not saved.
+			if(!DailyMission.testMode)
+			{
+				PlayerPrefs.SetInt("missionActive" + i, missions[i].isActive ? 1 : 0);
+			}
 		}
 		PlayerPrefs.Save();
 	}
@@ -124,7 +128,7 @@ public class DailyMissionRegistry : MonoBehaviour
 		{
 			if(!mission.IsAchievement())
 			{
-				mission.isActive = false;
+				mission.isActive = DailyMission.testMode;
 				mission.isComplete = false;
 				mission.progress = 0;
 				dailies.Add(mission);

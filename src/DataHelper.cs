@@ -7,7 +7,7 @@ public static class DataHelper
 {
 	public static string IntArrayToString(List<int> values)
 	{
-		return string.Join(",", values);
+		return string.Join(",", values.ConvertAll(v => v.ToString()).ToArray());
 	}
 
 	public static List<int> StringToIntArray(string text)

@@ -15,7 +15,7 @@ public class GameplayUI : MonoBehaviour
 
 	public static GameplayUI instance { get; private set; }
 
-	public int renderingDecreaseLevel { get; set; }
+	public int renderingDecreaseLevel { get; private set; }
 
 	void Awake()
 	{
@@ -24,10 +24,12 @@ public class GameplayUI : MonoBehaviour
 
 	void Start()
 	{
-		// Every scene load that is not a loop reload starts a new run.
+		// Every scene load that is not a loop reload starts a new run at the base difficulty.
 		if(!Game.instance.looping)
 		{
 			DailyMissionRegistry.instance.ResetSingleProgress();
+			EnemyTime.multiplier = 1;
+			Wall.side = -1;
 		}
 	}
 

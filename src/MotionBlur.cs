@@ -60,7 +60,11 @@ public class MotionBlur : MonoBehaviour
 
 	private void ReleaseGhost(int i)
 	{
-		mGhosts[i].GetComponent<PoolableObject>().ReturnToPool();
+		// A scene load may have destroyed the pooled ghost already.
+		if(mGhosts[i] != null)
+		{
+			mGhosts[i].GetComponent<PoolableObject>().ReturnToPool();
+		}
 		mGhosts.RemoveAt(i);
 		mGhostAges.RemoveAt(i);
 	}

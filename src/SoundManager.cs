@@ -20,7 +20,7 @@ public class SoundManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Starts or stops the music when the setting changes; a new track starts here too.
+	/// Starts or stops the music when the setting changes.
 	/// </summary>
 	void Update()
 	{
@@ -42,7 +42,11 @@ public class SoundManager : MonoBehaviour
 	{
 		mMusic.clip = Resources.Load<AudioClip>(name);
 		mMusic.loop = loop;
-		mMusicPlaying = false;
+		mMusicPlaying = GameData.instance.musicEnabled;
+		if(mMusicPlaying)
+		{
+			mMusic.Play();
+		}
 	}
 
 	public void PlayEffect(string name)

@@ -9,13 +9,11 @@ public class EMGameCenterService
 	public static EMGameCenterService instance => mInstance ?? (mInstance = new EMGameCenterService());
 
 	public event Action loginSucceeded;
-	public bool isLoggedIn { get; private set; }
 	public List<(string id, long score)> reportedScores { get; } = new List<(string id, long score)>();
 	public HashSet<string> unlockedAchievements { get; } = new HashSet<string>();
 
 	public void Login()
 	{
-		isLoggedIn = true;
 		Console.Out.WriteLine("GameCenter: signed in");
 		// A handler of a destroyed object (one left from before Host.Reset) is dropped, not called.
 		foreach (Action handler in loginSucceeded?.GetInvocationList() ?? new Delegate[0])

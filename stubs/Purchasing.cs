@@ -72,16 +72,12 @@ namespace UnityEngine.Purchasing
 	public class ProductMetadata
 	{
 		public string localizedPriceString { get; internal set; }
-		public string localizedTitle { get; internal set; }
-		public string localizedDescription { get; internal set; }
-		public string isoCurrencyCode { get; internal set; }
 	}
 
 	public class Product
 	{
 		public ProductDefinition definition { get; internal set; }
 		public ProductMetadata metadata { get; internal set; }
-		public bool availableToPurchase { get; internal set; }
 	}
 
 	public class ProductCollection
@@ -109,8 +105,7 @@ namespace UnityEngine.Purchasing
 			Product[] all = builder.mProducts.Select(d => new Product
 			{
 				definition = d,
-				availableToPurchase = true,
-				metadata = new ProductMetadata { localizedPriceString = "$0.99", localizedTitle = d.id, localizedDescription = "", isoCurrencyCode = "USD" }
+				metadata = new ProductMetadata { localizedPriceString = "$0.99" }
 			}).ToArray();
 			Console.Out.WriteLine("Store: " + all.Length + " products");
 			StandInController controller = new StandInController(listener, new ProductCollection { mAll = all });

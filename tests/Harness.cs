@@ -14,21 +14,29 @@ public static class Harness
 		Environment.SetEnvironmentVariable("WWW_REDIRECT", "http://127.0.0.1:9");
 	}
 
-	// Clears the save unless keepSave; statics start as in a new process; steps until "Scene" runs.
-	public static void Start(bool keepSave = false, int seed = 1)
+	// Clears the save unless keepSave; screen 1280x720 unless given; test mode off as in a new process; steps until "Scene"
+	// runs and the tunables request has ended. testMode then turns it on as a served test flag does, so every daily counts.
+	public static void Start(bool keepSave = false, int seed = 1, bool testMode = false, (int width, int height)? screen = null)
 	{
 		Host.Reset();
+		if (screen != null)
+		{
+			Host.SetScreenSize(screen.Value.width, screen.Value.height);
+		}
 		if (!keepSave)
 		{
 			File.Delete(prefsFile);
 		}
-		EnemyTime.multiplier = 1;
-		Wall.side = -1;
 		DailyMission.testMode = false;
 		UnityEngine.Random.InitState(seed);
 		Scenes.Register();
 		Host.Start("Boot");
 		Host.Step(2);
+		if (testMode)
+		{
+			DailyMission.testMode = true;
+			DailyMissionRegistry.instance.Load();
+		}
 	}
 
 	public static LevelDirector director
@@ -57,9 +65,27 @@ public static class Harness
 		return Output(() => Array.ForEach(commands, c => Commands.Run(c)));
 	}
 
-	// Runs a command as examples/Play does and returns its output.
-	public static string Run(string line)
+	// The daily mission with this progress key, or the achievement.
+	public static DailyMission Mission(string key, bool achievement = false)
 	{
-		return Commands.Run(line);
+		return Array.Find(DailyMissionRegistry.instance.missions, m => m.progressKey == key && m.IsAchievement() == achievement);
+	}
+
+	// A copy of the prefab at the position among the level's hazards.
+	public static GameObject Put(GameObject prefab, Vector3 position)
+	{
+		GameObject g = (GameObject)UnityEngine.Object.Instantiate(prefab);
+		g.transform.parent = director.enemyContainer.transform;
+		g.transform.position = position;
+		return g;
+	}
+
+	// Five cheat jumps of 2000 up: past the top of the level, so the run loops.
+	public static void ClimbPastTheTop()
+	{
+		for (int i = 0; i < 5; i++)
+		{
+			Commands.Run("key UpArrow");
+		}
 	}
 }

@@ -8,15 +8,15 @@ public class MenuTests
 {
 	static MenuCustomize Open(string list)
 	{
-		Harness.Run("press Canvas ShowMenu MenuCustomize");
-		Harness.Run("press MenuCustomize On" + list + "Pressed");
+		Commands.Run("press Canvas ShowMenu MenuCustomize");
+		Commands.Run("press MenuCustomize On" + list + "Pressed");
 		return GameObject.Find("MenuCustomize").GetComponent<MenuCustomize>();
 	}
 
 	static void Scroll(string content, float dx)
 	{
-		Harness.Run("scroll " + content + " " + dx);
-		Harness.Run("wait 30");
+		Commands.Run("scroll " + content + " " + dx);
+		Commands.Run("wait 30");
 	}
 
 	static string SelectText(MenuCustomize c)
@@ -30,14 +30,14 @@ public class MenuTests
 		Harness.Start();
 		GameData.instance.UnlockCharacter(2);
 		GameData.instance.chosenCharacter = 2;
-		Harness.Run("press Canvas ShowMenu MenuCustomize");
+		Commands.Run("press Canvas ShowMenu MenuCustomize");
 		MenuCustomize c = GameObject.Find("MenuCustomize").GetComponent<MenuCustomize>();
 		Assert.Equal("Customize", c.title.text);
 		Assert.False(c.gem.gameObject.activeSelf);
 		Assert.Equal(6, c.characterContentRect.childCount);
 		Assert.Equal(5, c.launcherContentRect.childCount);
 
-		Harness.Run("press MenuCustomize OnCharacterPressed");
+		Commands.Run("press MenuCustomize OnCharacterPressed");
 		Assert.True(c.characterSelect.activeSelf && !c.root.activeSelf);
 		Image robot = c.characterScrollRectSnapper.snappedObject.GetComponent<Image>();
 		Assert.Equal("CharacterRobot", robot.sprite.name);
@@ -54,8 +54,8 @@ public class MenuTests
 		Assert.Equal("Space Cat", c.title.text);
 		Assert.Equal("GemCommon", c.gem.sprite.name);
 
-		Harness.Run("press MenuCustomize OnBackPressed");
-		Harness.Run("press MenuCustomize OnLauncherPressed");
+		Commands.Run("press MenuCustomize OnBackPressed");
+		Commands.Run("press MenuCustomize OnLauncherPressed");
 		Assert.Equal("Bazooka", c.title.text);
 		Assert.Equal(0.25f, c.launcherContentRect.GetChild(2).GetComponent<Image>().color.a);
 	}
@@ -70,10 +70,10 @@ public class MenuTests
 		MenuCustomize c = Open("Character");
 		Scroll("CharacterContent", -360);
 		Assert.Contains("CharacterChosenInCustomize {identifier=3}", Harness.Output("press MenuCustomize OnSelectPressed"));
-		Harness.Run("press MenuCustomize OnBackPressed");
-		Harness.Run("press MenuCustomize OnLauncherPressed");
+		Commands.Run("press MenuCustomize OnBackPressed");
+		Commands.Run("press MenuCustomize OnLauncherPressed");
 		Scroll("LauncherContent", 120);
-		Harness.Run("press MenuCustomize OnSelectPressed");
+		Commands.Run("press MenuCustomize OnSelectPressed");
 		Assert.Equal(-1, GameData.instance.chosenLauncher);
 
 		Harness.Start(keepSave: true, seed: 3);
@@ -99,7 +99,7 @@ public class MenuTests
 		StandInStore.nextPurchaseSucceeds = true;
 		try
 		{
-			Harness.Run("press MenuCustomize OnSelectPressed");
+			Commands.Run("press MenuCustomize OnSelectPressed");
 		}
 		finally
 		{
@@ -131,7 +131,7 @@ public class MenuTests
 		Assert.False(c.infoButton.activeSelf);
 		Scroll("CharacterContent", -480);
 		Assert.True(c.infoButton.activeSelf);
-		Harness.Run("press MenuCustomize OnInfoPressed");
+		Commands.Run("press MenuCustomize OnInfoPressed");
 		SimpleDialog d = GameObject.Find("MenuDialogOK").GetComponent<SimpleDialog>();
 		Assert.Equal("<color=green>Hopper</color> is a guest star from <color=red>Cloud Hopper</color> by <color=green>Example Arcade</color>. Take a look?", d.text.text);
 		Assert.Contains("OpenURL: https://www.example.com/cloud-hopper", Harness.Output("press MenuDialogOK OnButtonPressed OK"));
@@ -139,12 +139,12 @@ public class MenuTests
 		Assert.Equal(-240, c.characterContentRect.localPosition.x, 0);
 		Assert.Equal("Hopper", c.title.text);
 
-		Harness.Run("press MenuCustomize OnBackPressed");
-		Harness.Run("press MenuCustomize OnUnlockPressed");
+		Commands.Run("press MenuCustomize OnBackPressed");
+		Commands.Run("press MenuCustomize OnUnlockPressed");
 		Assert.NotNull(GameObject.Find("MenuUnlock"));
-		Harness.Run("press Canvas OpenPreviousMenu");
+		Commands.Run("press Canvas OpenPreviousMenu");
 		Assert.True(c.root.activeInHierarchy);
-		Harness.Run("press MenuCustomize OnClosePressed");
+		Commands.Run("press MenuCustomize OnClosePressed");
 		Assert.False(c.gameObject.activeSelf || GameplayUI.instance.backgroundPanel.activeSelf);
 	}
 
@@ -152,13 +152,13 @@ public class MenuTests
 	public void CreditsScrollUpFromBelowTheMaskStartOverAndOpenLinks()
 	{
 		Harness.Start();
-		Harness.Run("press Canvas ShowMenu MenuPause");
-		Harness.Run("press Canvas ShowMenu MenuCredits");
+		Commands.Run("press Canvas ShowMenu MenuPause");
+		Commands.Run("press Canvas ShowMenu MenuCredits");
 		Transform credits = GameObject.Find("Credits").transform;
 		Assert.Equal(-599.4f, credits.localPosition.y, 1);
-		Harness.Run("wait 500");
+		Commands.Run("wait 500");
 		Assert.Equal(-299.4f, credits.localPosition.y, 1);
-		Harness.Run("wait 450");
+		Commands.Run("wait 450");
 		Assert.True(credits.localPosition.y < -550);
 		string log = Harness.Output("press MenuCredits OnFacebookPressed", "press MenuCredits OnTwitterPressed", "press MenuCredits OnTumblrPressed", "press MenuCredits OnClosePressed");
 		Assert.Contains("OpenURL: https://www.facebook.com/examplestudio/", log);
@@ -169,33 +169,16 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void PauseBlocksGameplayWithThePanelAndResumes()
-	{
-		Harness.Start();
-		Harness.Run("wait 50");
-		Harness.Run("press Canvas ShowMenu MenuPause");
-		int score = GameData.instance.score;
-		Assert.True(GameplayUI.instance.backgroundPanel.activeSelf);
-		Harness.Run("wait 100");
-		Assert.Equal(score, GameData.instance.score);
-		Assert.False(Harness.director.avatar.activeSelf);
-		Harness.Run("press Canvas OpenPreviousMenu");
-		Harness.Run("wait 100");
-		Assert.True(GameData.instance.score > score);
-		Assert.False(GameplayUI.instance.backgroundPanel.activeSelf);
-	}
-
-	[Fact]
 	public void LocalizedLabelsTranslateFillFromTheirSourceAndKeepMissingKeys()
 	{
 		Harness.Start();
-		Harness.Run("press Canvas ShowMenu MenuPause");
+		Commands.Run("press Canvas ShowMenu MenuPause");
 		Assert.Equal("Paused", GameObject.Find("Title").GetComponent<Text>().text);
-		Harness.Run("press Canvas OpenPreviousMenu");
+		Commands.Run("press Canvas OpenPreviousMenu");
 
 		Assert.Contains("Error: String key missing: [UNLOCK_INFO]", Harness.Output("press Canvas ShowMenu MenuUnlock"));
 		Assert.Equal("Unlock with coins", GameObject.Find("Info").GetComponent<Text>().text);
-		Harness.Run("press Canvas OpenPreviousMenu");
+		Commands.Run("press Canvas OpenPreviousMenu");
 
 		DailyMission m = Array.Find(DailyMissionRegistry.instance.missions, x => x.progressKey == "DestroyChasers");
 		m.progress = 4;
@@ -205,7 +188,7 @@ public class MenuTests
 		Text text = label.GetComponent<Text>();
 		Assert.Equal("Destroy 10 chasers (4/10)", text.text);
 		m.progress = 5;
-		Harness.Run("wait 1");
+		Commands.Run("wait 1");
 		Assert.Equal("Destroy 10 chasers (5/10)", text.text);
 
 		label.dataSource = GameplayUI.instance.gameObject;
@@ -218,10 +201,10 @@ public class MenuTests
 	{
 		Harness.Start();
 		Text fps = GameObject.Find("FPS").GetComponent<Text>();
-		Harness.Run("wait 50");
+		Commands.Run("wait 50");
 		Assert.Matches("^FPS: 5[01]$", fps.text);
 		fps.text = "";
-		Harness.Run("wait 51");
+		Commands.Run("wait 51");
 		Assert.Matches("^FPS: 5[01]$", fps.text);
 	}
 

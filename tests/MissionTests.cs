@@ -9,26 +9,12 @@ public class MissionTests
 {
 	static DailyMission[] All => DailyMissionRegistry.instance.missions;
 
-	static DailyMission M(string key, bool achievement = false)
-	{
-		return Array.Find(All, m => m.progressKey == key && m.IsAchievement() == achievement);
-	}
-
 	static void OnlyDailies(params string[] keys)
 	{
 		foreach (DailyMission m in All.Where(m => !m.IsAchievement()))
 		{
 			m.isActive = keys.Contains(m.progressKey);
 		}
-	}
-
-	static void Loop()
-	{
-		for (int i = 0; i < 5; i++)
-		{
-			Harness.Run("key UpArrow");
-		}
-		Harness.Run("wait 150");
 	}
 
 	static string Description => GameObject.Find("Description").GetComponent<Text>().text;
@@ -38,18 +24,18 @@ public class MissionTests
 	{
 		Harness.Start();
 		OnlyDailies("ShootUp", "ShootUpSingle", "Survive");
-		M("Survive").progress = 50;
+		Harness.Mission("Survive").progress = 50;
 		for (int i = 0; i < 6; i++)
 		{
-			Harness.Run("tap 640 710");
-			Harness.Run("wait 5");
+			Commands.Run("tap 640 710");
+			Commands.Run("wait 5");
 		}
-		Assert.Equal((0, 6, 5), (M("ShootRockets").progress, M("ShootUp").progress, M("ShootUpSingle").progress));
-		Assert.Single(GameData.instance.missionsCompleteThisRun, M("ShootUpSingle"));
-		Assert.True(M("ShootUpSingle").isComplete);
-		Assert.Equal((int)GameData.instance.playtimeThisRun, M("Survive").progress);
-		Assert.Equal(GameData.instance.score, M("EarnPoints", true).progress);
-		Assert.Equal(0, M("EarnPoints").progress);
+		Assert.Equal((0, 6, 5), (Harness.Mission("ShootRockets").progress, Harness.Mission("ShootUp").progress, Harness.Mission("ShootUpSingle").progress));
+		Assert.Single(GameData.instance.missionsCompleteThisRun, Harness.Mission("ShootUpSingle"));
+		Assert.True(Harness.Mission("ShootUpSingle").isComplete);
+		Assert.Equal((int)GameData.instance.playtimeThisRun, Harness.Mission("Survive").progress);
+		Assert.Equal(GameData.instance.score, Harness.Mission("EarnPoints", true).progress);
+		Assert.Equal(0, Harness.Mission("EarnPoints").progress);
 	}
 
 	[Fact]
@@ -57,16 +43,16 @@ public class MissionTests
 	{
 		Harness.Start();
 		OnlyDailies("ShootUp", "ShootRockets");
-		M("ShootUp").progress = 19;
-		M("ShootRockets").progress = 160;
-		Harness.Run("tap 640 710");
-		Harness.Run("key E");
-		Harness.Run("wait 200");
+		Harness.Mission("ShootUp").progress = 19;
+		Harness.Mission("ShootRockets").progress = 160;
+		Commands.Run("tap 640 710");
+		Commands.Run("key E");
+		Commands.Run("wait 200");
 		Assert.Equal("Shoot 150 rockets (161/150)", Description);
 		Assert.Null(GameObject.Find("MenuDefeat"));
-		Harness.Run("press MenuMissionComplete OnButtonPressed OK");
+		Commands.Run("press MenuMissionComplete OnButtonPressed OK");
 		Assert.Equal("Shoot upwards 20 times (20/20)", Description);
-		Harness.Run("press MenuMissionComplete OnButtonPressed OK");
+		Commands.Run("press MenuMissionComplete OnButtonPressed OK");
 		Assert.Null(GameObject.Find("MenuMissionComplete"));
 		Assert.NotNull(GameObject.Find("MenuDefeat"));
 	}
@@ -77,12 +63,13 @@ public class MissionTests
 		EMGameCenterService gc = EMGameCenterService.instance;
 		gc.unlockedAchievements.Clear();
 		Harness.Start();
-		Loop();
+		Harness.ClimbPastTheTop();
+		Commands.Run("wait 150");
 		Assert.Equal(new[] { "achievement.space_edge" }, gc.unlockedAchievements);
 		GameData.instance.highScore = 321;
 		int n = gc.reportedScores.Count;
-		Harness.Run("login");
-		Harness.Run("login");
+		Commands.Run("login");
+		Commands.Run("login");
 		Assert.Equal(n + 1, gc.reportedScores.Count);
 		Assert.Equal(("YOUR_LEADERBOARD_ID", 321L), gc.reportedScores[n]);
 		Assert.True(GameData.instance.gameCenterLoginOnStart);
@@ -103,14 +90,14 @@ public class MissionTests
 		Assert.Equal(3, dailies.Count(m => m.isActive));
 		DailyMission kept = dailies.First(m => m.isActive);
 		kept.progress = 1;
-		M("CollectCoins", true).progress = 7;
+		Harness.Mission("CollectCoins", true).progress = 7;
 		GameData.instance.newDailies = false;
 		Host.SendFocus(true);
 		Assert.Equal((false, 1), (GameData.instance.newDailies, kept.progress));
 
 		PlayerPrefs.SetString("dailyMissionsDate", "2000-01-01");
 		Host.SendFocus(true);
-		Assert.Equal((true, 0, 7), (GameData.instance.newDailies, kept.progress, M("CollectCoins", true).progress));
+		Assert.Equal((true, 0, 7), (GameData.instance.newDailies, kept.progress, Harness.Mission("CollectCoins", true).progress));
 		Assert.Equal(3, dailies.Count(m => m.isActive));
 		Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), PlayerPrefs.GetString("dailyMissionsDate"));
 	}
@@ -119,24 +106,24 @@ public class MissionTests
 	public void FocusLostPausesSavesAndRemindsOnlyWhenEnabled()
 	{
 		Harness.Start();
-		Harness.Run("wait 30");
+		Commands.Run("wait 30");
 		GameData.instance.coins = 999;
-		M("CollectCoins", true).progress = 12;
-		Harness.Run("focus off");
+		Harness.Mission("CollectCoins", true).progress = 12;
+		Commands.Run("focus off");
 		Assert.NotNull(GameObject.Find("MenuPause"));
 		int score = GameData.instance.score;
-		Harness.Run("wait 60");
+		Commands.Run("wait 60");
 		Assert.Equal(score, GameData.instance.score);
-		Assert.Equal((999, 12), (PlayerPrefs.GetInt("coins"), PlayerPrefs.GetInt("missionProgress" + Array.IndexOf(All, M("CollectCoins", true)))));
+		Assert.Equal((999, 12), (PlayerPrefs.GetInt("coins"), PlayerPrefs.GetInt("missionProgress" + Array.IndexOf(All, Harness.Mission("CollectCoins", true)))));
 		Assert.Single(NotificationServices.scheduledLocalNotifications);
-		Harness.Run("focus off");
+		Commands.Run("focus off");
 		GameplayUI.instance.OpenPreviousMenu();
 		Assert.Null(GameObject.Find("MenuPause"));
 
-		Harness.Run("focus on");
+		Commands.Run("focus on");
 		Assert.Empty(NotificationServices.scheduledLocalNotifications);
 		GameData.instance.notificationsEnabled = false;
-		Harness.Run("focus off");
+		Commands.Run("focus off");
 		Assert.Empty(NotificationServices.scheduledLocalNotifications);
 	}
 
@@ -145,22 +132,23 @@ public class MissionTests
 	{
 		Harness.Start();
 		OnlyDailies("ShootUp", "ShootUpSingle", "LooperSingle");
-		Harness.Run("tap 640 710");
-		Harness.Run("tap 640 710");
-		Loop();
-		Assert.Equal((2, 2, true), (M("ShootUp").progress, M("ShootUpSingle").progress, M("LooperSingle").isComplete));
-		Harness.Run("press Avatar RestartLevel");
-		Harness.Run("wait 2");
-		Assert.Equal((2, 0, 0), (M("ShootUp").progress, M("ShootUpSingle").progress, M("LooperSingle", true).progress));
-		Harness.Run("tap 640 710");
+		Commands.Run("tap 640 710");
+		Commands.Run("tap 640 710");
+		Harness.ClimbPastTheTop();
+		Commands.Run("wait 150");
+		Assert.Equal((2, 2, true), (Harness.Mission("ShootUp").progress, Harness.Mission("ShootUpSingle").progress, Harness.Mission("LooperSingle").isComplete));
+		Commands.Run("press Avatar RestartLevel");
+		Commands.Run("wait 2");
+		Assert.Equal((2, 0, 0), (Harness.Mission("ShootUp").progress, Harness.Mission("ShootUpSingle").progress, Harness.Mission("LooperSingle", true).progress));
+		Commands.Run("tap 640 710");
 		GameData.instance.coins = 777;
 		GameData.instance.chosenLauncher = 1;
 		GameData.instance.UnlockLauncher(1);
 		Host.SendFocus(false);
 
 		Harness.Start(keepSave: true);
-		Assert.Equal((3, 0, true, true), (M("ShootUp").progress, M("ShootUpSingle").progress, M("ShootUpSingle").isActive, M("LooperSingle").isComplete));
-		Assert.True(M("SpaceEdgeOne", true).isComplete);
+		Assert.Equal((3, 0, true, true), (Harness.Mission("ShootUp").progress, Harness.Mission("ShootUpSingle").progress, Harness.Mission("ShootUpSingle").isActive, Harness.Mission("LooperSingle").isComplete));
+		Assert.True(Harness.Mission("SpaceEdgeOne", true).isComplete);
 		Assert.Equal((777, 1, true), (GameData.instance.coins, GameData.instance.chosenLauncher, GameData.instance.IsLauncherUnlocked(1)));
 		GameData.instance.musicEnabled = false;
 		GameData.instance.gameCenterLoginOnStart = true;
@@ -168,16 +156,5 @@ public class MissionTests
 		GameData.instance.ClearSaveGame();
 		Assert.Equal((200, false), (GameData.instance.coins, GameData.instance.IsLauncherUnlocked(1)));
 		Assert.Equal((false, true), (GameData.instance.musicEnabled, GameData.instance.gameCenterLoginOnStart));
-	}
-
-	[Fact]
-	public void TestModeFromTunablesActivatesEveryDaily()
-	{
-		using (TunablesServer.Serve("200 2000 15000 1000 100 1.75 0.00225 0 1"))
-		{
-			TunablesServer.StartGame();
-		}
-		Assert.True(DailyMission.testMode);
-		Assert.All(All, m => Assert.True(m.isActive));
 	}
 }

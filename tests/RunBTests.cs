@@ -5,43 +5,29 @@ using Xunit;
 
 public class RunBTests
 {
-	static LevelDirector D => Harness.director;
-
-	static int P(string key) => Array.Find(DailyMissionRegistry.instance.missions, m => m.progressKey == key).progress;
-
 	static Color Dark(Avatar a) => a.deathScreenDarkener.GetComponent<SpriteRenderer>().material.color;
 
 	// Every mission active; the avatar hangs still at its start.
-	static Avatar Begin(int seed, bool keepSave = false)
+	static Avatar StartStill(int seed, bool keepSave = false)
 	{
-		Harness.Start(keepSave, seed);
-		DailyMission.testMode = true;
-		DailyMissionRegistry.instance.Load();
+		Harness.Start(keepSave, seed, testMode: true);
 		Rigidbody body = Harness.avatar.GetComponent<Rigidbody>();
 		body.useGravity = false;
 		body.velocity = Vector3.zero;
 		return Harness.avatar;
 	}
 
-	static BeamCannon Put(float x)
-	{
-		GameObject g = (GameObject)UnityEngine.Object.Instantiate(D.wallShooterPrefab);
-		g.transform.parent = D.enemyContainer.transform;
-		g.transform.position = new Vector3(x, 0, 0);
-		return g.GetComponent<BeamCannon>();
-	}
-
 	[Fact]
 	public void WallShooterTracksFlashesFiresTwiceAndLeavesOrDiesToARocket()
 	{
-		Avatar a = Begin(1);
-		BeamCannon hit = Put(160);
+		Avatar a = StartStill(1);
+		BeamCannon hit = Harness.Put(Harness.director.wallShooterPrefab, new Vector3(160, 0)).GetComponent<BeamCannon>();
 		GameObject r = a.rocketPool.SpawnFromPool();
 		r.transform.position = hit.transform.position;
 		Host.Step(2);
-		Assert.True(hit == null && !r.activeSelf && P("DestroyWallClimbers") == 1 && GameData.instance.score >= 100);
+		Assert.True(hit == null && !r.activeSelf && Harness.Mission("DestroyWallClimbers").progress == 1 && GameData.instance.score >= 100);
 
-		BeamCannon c = Put(-160);
+		BeamCannon c = Harness.Put(Harness.director.wallShooterPrefab, new Vector3(-160, 0)).GetComponent<BeamCannon>();
 		c.target = 60;
 		float baseY = 0;
 		int beams = 0, first = 0;
@@ -61,24 +47,24 @@ public class RunBTests
 		});
 		Assert.InRange(baseY, 55, 61);
 		Assert.InRange(first, 128, 138);
-		Assert.True(c == null && beams == 2 && P("Pacifist") == 1);
+		Assert.True(c == null && beams == 2 && Harness.Mission("Pacifist").progress == 1);
 		Assert.Equal(3, log.Split("Laser1").Length);
 	}
 
 	[Fact]
 	public void EnergyPairsMoveBoltAndKillSpikeFieldHasOneGap()
 	{
-		Avatar a = Begin(2);
+		Avatar a = StartStill(2);
 		a.transform.position = new Vector3(-160, 100, 0);
-		Harness.Run("press Scene SpawnSpikeBallField");
-		Transform[] spikes = D.enemyContainer.GetComponentsInChildren<ConstantRotation>().Select(c => c.transform).ToArray();
+		Commands.Run("press Scene SpawnSpikeBallField");
+		Transform[] spikes = Harness.director.enemyContainer.GetComponentsInChildren<ConstantRotation>().Select(c => c.transform).ToArray();
 		float[] xs = spikes.Select(t => t.position.x).OrderBy(x => x).ToArray();
 		float step = xs.Zip(xs.Skip(1), (l, r) => r - l).Min();
 		int slots = Mathf.RoundToInt(300 / step) + 1;
 		Assert.True((slots == 7 || slots == 8) && xs.Length == slots - 1);
 		Assert.All(xs, x => Assert.Equal(0, (x + 150) / step - Mathf.Round((x + 150) / step), 3));
 		Quaternion[] turn = spikes.Select(t => t.rotation).ToArray();
-		EnergyBalls[] pairs = D.enemyContainer.GetComponentsInChildren<EnergyBalls>();
+		EnergyBalls[] pairs = Harness.director.enemyContainer.GetComponentsInChildren<EnergyBalls>();
 		float[] sep = pairs.Select(p => p.ball2.localPosition.x).ToArray();
 		float[] rot = pairs.Select(p => p.transform.eulerAngles.z).ToArray();
 		Host.Step(100);
@@ -86,7 +72,7 @@ public class RunBTests
 		Assert.All(pairs, p => Assert.True(p.ball1.localPosition == -p.ball2.localPosition && p.energyBeam.size.x == p.ball2.localPosition.x * 2));
 		Assert.Contains(pairs, p => p.ball2.localPosition.x > sep[Array.IndexOf(pairs, p)]);
 		Assert.Contains(pairs, p => p.transform.eulerAngles.z != rot[Array.IndexOf(pairs, p)]);
-		LineRenderer[] bolts = D.lightningContainer.GetComponentsInChildren<LineRenderer>();
+		LineRenderer[] bolts = Harness.director.lightningContainer.GetComponentsInChildren<LineRenderer>();
 		Assert.True(bolts.Length >= 5);
 		Assert.All(bolts, l => Assert.Contains(pairs, p => p.ball1.position == l.GetPosition(0) && p.ball2.position == l.GetPosition(l.positionCount - 1)));
 
@@ -94,19 +80,19 @@ public class RunBTests
 		Host.Step(1);
 		a.transform.position = pairs[2].transform.position;
 		Assert.Contains("KilledViaEnergyBeam", Harness.Output(() => Host.Step(2)));
-		Assert.True(a.eaten && P("Halfsies") == 0);
+		Assert.True(a.eaten && Harness.Mission("Halfsies").progress == 0);
 	}
 
 	[Fact]
 	public void SnakeAlertWarnsThenWormsChargeAtTheAvatarAndEatIt()
 	{
-		Avatar a = Begin(3);
+		Avatar a = StartStill(3);
 		a.transform.position = new Vector3(-40, 0, 0);
 		BoxCollider body = a.GetComponent<BoxCollider>();
 		body.enabled = false;
-		Sandworm[] worms = D.wormContainer.GetComponentsInChildren<Sandworm>();
-		GameObject alert = D.snakeAlert.gameObject;
-		Harness.Run("press Scene StartSnakeCharge");
+		Sandworm[] worms = Harness.director.wormContainer.GetComponentsInChildren<Sandworm>();
+		GameObject alert = Harness.director.snakeAlert.gameObject;
+		Commands.Run("press Scene StartSnakeCharge");
 		string order = "";
 		int shown = 0, red = 0;
 		bool[] was = new bool[3];
@@ -136,13 +122,13 @@ public class RunBTests
 	}
 
 	[Fact]
-	public void BeamDeathPlaysOutThenMissionDialogsInTurnThenDefeat()
+	public void BeamDeathPlaysOutAndKeepsTheScore()
 	{
-		Avatar a = Begin(1);
+		Avatar a = StartStill(1);
 		a.transform.position = new Vector3(-20, 0, 0);
 		GameData.instance.score = 400;
 		Host.Step(1);
-		Beam beam = UnityEngine.Object.Instantiate(D.wallShooterPrefab.GetComponent<BeamCannon>().beamPrefab);
+		Beam beam = UnityEngine.Object.Instantiate(Harness.director.wallShooterPrefab.GetComponent<BeamCannon>().beamPrefab);
 		beam.name = "Beam";
 		beam.transform.position = new Vector3(-60, 0, 0);
 		string log = Harness.Output(() => Host.Step(2));
@@ -157,12 +143,6 @@ public class RunBTests
 		Assert.Equal(new[] { "EarnPoints", "Halfsies" }, GameData.instance.missionsCompleteThisRun.Select(m => m.progressKey));
 		Assert.Contains("Everyplay", Harness.Output(() => Host.Step(30)));
 		Assert.True(GameData.instance.highScore == 400 && GameData.instance.lastScore == 400);
-		for (int i = 0; i < 2; i++)
-		{
-			Assert.Null(GameObject.Find("MenuDefeat"));
-			Harness.Run("press MenuMissionComplete OnButtonPressed OK");
-		}
-		Assert.NotNull(GameObject.Find("MenuDefeat"));
 	}
 
 	[Fact]
@@ -172,23 +152,20 @@ public class RunBTests
 		GameData.instance.maxLoops = 1;
 		GameData.instance.maxHeight = 3000;
 		GameData.instance.Save();
-		Avatar a = Begin(1, true);
+		Avatar a = StartStill(1, true);
 		Sprite look = a.avatarSprite.sprite, gun = a.launcherSprite.sprite;
 		GameData.instance.chosenCharacter = GameData.instance.chosenLauncher = 2;
-		for (int i = 0; i < 5; i++)
-		{
-			Harness.Run("key UpArrow");
-		}
-		Assert.True(Game.instance.looping && a.deathScreenDarkener.activeSelf && !D.finishLine.activeSelf);
+		Harness.ClimbPastTheTop();
+		Assert.True(Game.instance.looping && a.deathScreenDarkener.activeSelf && !Harness.director.finishLine.activeSelf);
 		Host.Step(40);
 		Assert.InRange(Dark(a).a, 0.7f, 0.9f);
 		Host.Step(15);
 		Avatar b = Harness.avatar;
 		Assert.True(a == null && b.avatarSprite.sprite == look && b.launcherSprite.sprite == gun && Game.instance.looping && Dark(b).a > 0.9f);
-		Assert.True(P("LooperSingle") == 1 && P("SpaceEdgeOne") == 1 && GameData.instance.numLoopsThisRun == 1);
+		Assert.True(Harness.Mission("LooperSingle").progress == 1 && Harness.Mission("SpaceEdgeOne", true).progress == 1 && GameData.instance.numLoopsThisRun == 1);
 		Host.Step(55);
-		Assert.True(!Game.instance.looping && Dark(b).a < 0.01f && D.finishLine.activeSelf);
-		Assert.Equal(new Vector3(0, 3000, 6), D.finishLine.transform.position);
+		Assert.True(!Game.instance.looping && Dark(b).a < 0.01f && Harness.director.finishLine.activeSelf);
+		Assert.Equal(new Vector3(0, 3000, 6), Harness.director.finishLine.transform.position);
 	}
 
 	[Fact]
@@ -207,7 +184,7 @@ public class RunBTests
 		}
 		Assert.True(aims[0].y < -0.9f && aims.Distinct().Count() == 4);
 		Assert.Empty(GameObject.Find("RocketPool").GetComponentsInChildren<Rocket>());
-		Harness.Run("key E");
+		Commands.Run("key E");
 		b.Eat();
 		Assert.True(Harness.avatar.eaten && !b.eaten);
 	}

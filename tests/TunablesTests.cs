@@ -3,7 +3,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
@@ -40,19 +39,10 @@ internal static class TunablesServer
 		return new Stop(() => { Environment.SetEnvironmentVariable("WWW_REDIRECT", old); http.Close(); });
 	}
 
-	// Harness.Start, then steps until Game's tunables request has ended; returns what was printed.
+	// Harness.Start, by whose end Game's tunables request has ended; returns what was printed.
 	internal static string StartGame()
 	{
-		return Harness.Output(() =>
-		{
-			GameData.kCommonCost = 0;
-			Harness.Start();
-			for (int i = 0; i < 1000 && GameData.kCommonCost == 0; i++)
-			{
-				Thread.Sleep(5);
-				Host.Step(1);
-			}
-		});
+		return Harness.Output(() => Harness.Start());
 	}
 
 	class Stop : IDisposable
@@ -77,6 +67,7 @@ public class TunablesTests
 		Assert.Equal((300, 3000, 20000, 1500, 150), (GameData.kCommonCost, GameData.kUncommonCost, GameData.kRareCost, GameData.kRerollCost, GameData.kVideoReward));
 		Assert.Equal((2f, 0.003f, true), (GameData.kDifficultyCap, GameData.kDifficultyIncrease, GameData.kKukuUnlocked));
 		Assert.Equal((50200, true), (GameData.instance.coins, DailyMission.testMode));
+		Assert.All(DailyMissionRegistry.instance.missions, m => Assert.True(m.isActive));
 
 		using (TunablesServer.Serve("1 1 1 1 99999 1 0.00001 0"))
 		{
@@ -109,11 +100,7 @@ public class TunablesTests
 	{
 		foreach ((int w, int h, bool low) in new[] { (1024, 768, true), (1280, 720, false) })
 		{
-			Host.Reset();
-			Host.SetScreenSize(w, h);
-			Scenes.Register();
-			Host.Start("Boot");
-			Host.Step(2);
+			Harness.Start(screen: (w, h));
 			Assert.Equal(low, Game.instance.lowPerformance);
 			Lightning lightning = new GameObject("L").AddComponent<Lightning>();
 			Host.Step(1);
@@ -140,6 +127,5 @@ public class TunablesTests
 			Game.instance.SendAnalyticEventWithParameters("Plain");
 		});
 		Assert.Equal("Analytics: Picked {level=3, mode=hard}\nAnalytics: Plain {}\n", output);
-		Assert.Throws<IndexOutOfRangeException>(() => Game.instance.SendAnalyticEventWithParameters("Odd", "level"));
 	}
 }

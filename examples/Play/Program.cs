@@ -17,7 +17,7 @@ public static class Commands
 	{
 		string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 		float a = 0, b = 0;
-		GameObject target = w.Length > 1 ? GameObject.Find(w[1]) : null;
+		GameObject target;
 		switch (w.Length > 0 ? w[0] : "")
 		{
 			case "wait" when w.Length == 2 && int.TryParse(w[1], out int frames) && frames >= 0:
@@ -33,6 +33,7 @@ public static class Commands
 				Host.SendFocus(w[1] == "on");
 				return "";
 			case "press" when w.Length == 3 || w.Length == 4:
+				target = GameObject.Find(w[1]);
 				if (target == null)
 				{
 					return "no active object: " + w[1];
@@ -41,6 +42,7 @@ public static class Commands
 				target.SendMessage(w[2], w.Length == 4 ? (bool.TryParse(w[3], out bool on) ? on : w[3]) : null);
 				break;
 			case "scroll" when w.Length == 3 && Number(w[2], out a):
+				target = GameObject.Find(w[1]);
 				if (target == null)
 				{
 					return "no active object: " + w[1];
@@ -70,6 +72,11 @@ public static class Commands
 		return v.ToString("0.##", CultureInfo.InvariantCulture);
 	}
 
+	static string Pos(Vector3 p)
+	{
+		return "(" + F(p.x) + ", " + F(p.y) + ")";
+	}
+
 	public static string Status()
 	{
 		StringBuilder s = new StringBuilder();
@@ -78,17 +85,15 @@ public static class Commands
 		GameData data = GameData.instance;
 		if (director != null)
 		{
-			Vector3 p = director.avatar.transform.position;
 			Avatar a = director.avatar.GetComponent<Avatar>();
-			s.AppendLine("avatar: (" + F(p.x) + ", " + F(p.y) + ") wears " + a.avatarSprite.sprite.name + ", " + a.launcherSprite.sprite.name + (a.eaten ? " eaten" : ""));
+			s.AppendLine("avatar: " + Pos(a.transform.position) + " wears " + a.avatarSprite.sprite.name + ", " + a.launcherSprite.sprite.name + (a.eaten ? " eaten" : ""));
 			// Flight: launcher aim and kick, rockets in flight, camera; the enemies' clock.
-			Vector3 c = Camera.main.transform.position;
-			s.AppendLine("flight: launcher " + F(a.rocketLauncher.transform.eulerAngles.z) + " deg, kick " + F(Mathf.Abs(a.launcherSprite.transform.localPosition.x)) + ", rockets " + a.rocketPool.GetComponentsInChildren<Rocket>().Length + ", camera (" + F(c.x) + ", " + F(c.y) + "), enemy time x" + EnemyTime.multiplier.ToString("0.####", CultureInfo.InvariantCulture));
+			s.AppendLine("flight: launcher " + F(a.rocketLauncher.transform.eulerAngles.z) + " deg, kick " + F(Mathf.Abs(a.launcherSprite.transform.localPosition.x)) + ", rockets " + a.rocketPool.GetComponentsInChildren<Rocket>().Length + ", camera " + Pos(Camera.main.transform.position) + ", enemy time x" + EnemyTime.multiplier.ToString("0.####", CultureInfo.InvariantCulture));
 			List<string> chasers = new List<string>();
 			foreach (Chaser chaser in director.enemyContainer.GetComponentsInChildren<Chaser>())
 			{
 				Beam b = chaser.GetComponentInChildren<Beam>();
-				chasers.Add("(" + F(chaser.transform.position.x) + ", " + F(chaser.transform.position.y) + ")" + (chaser.warningLine.activeSelf ? " warning" : "") + (b != null ? " beam " + F(b.boxCollider.size.x) + " long, " + b.GetComponent<MeshFilter>().mesh.vertexCount + " vertices" : ""));
+				chasers.Add(Pos(chaser.transform.position) + (chaser.warningLine.activeSelf ? " warning" : "") + (b != null ? " beam " + F(b.boxCollider.size.x) + " long, " + b.GetComponent<MeshFilter>().mesh.vertexCount + " vertices" : ""));
 			}
 			if (chasers.Count > 0)
 			{
@@ -145,19 +150,23 @@ public static class Commands
 			List<string> shooters = new List<string>();
 			foreach (BeamCannon cannon in director.enemyContainer.GetComponentsInChildren<BeamCannon>())
 			{
-				shooters.Add("(" + F(cannon.transform.position.x) + ", " + F(cannon.transform.position.y) + ")" + (cannon.warningLines[0].activeSelf && cannon.warningLines[1].activeSelf ? " warning" : "") + (cannon.GetComponentInChildren<Beam>() != null ? " beam" : ""));
+				shooters.Add(Pos(cannon.transform.position) + (cannon.warningLines[0].activeSelf && cannon.warningLines[1].activeSelf ? " warning" : "") + (cannon.GetComponentInChildren<Beam>() != null ? " beam" : ""));
 			}
 			s.Append(shooters.Count > 0 ? "wall shooters: " + string.Join("; ", shooters) + "\n" : "");
 			GameObject alert = director.snakeAlert.gameObject;
 			s.Append("sandworms: alert " + (!alert.activeSelf ? "off" : alert.GetComponent<Image>().color.g > 0 ? "on" : "imminent") + ", charging:");
 			foreach (Sandworm worm in director.wormContainer.GetComponentsInChildren<Sandworm>())
 			{
-				s.Append(worm.Charging() ? " " + worm.name + " at (" + F(worm.transform.position.x) + ", " + F(worm.transform.position.y) + ")" : "");
+				s.Append(worm.Charging() ? " " + worm.name + " at " + Pos(worm.transform.position) : "");
 			}
-			s.Append("\nloops: " + data.numLoopsThisRun + " (record " + data.maxLoops + ", height " + F(data.maxHeight) + ")" + (director.finishLine.activeSelf ? ", finish line at " + F(director.finishLine.transform.position.y) : "") + (Game.instance.looping ? ", looping" : ""));
+			s.AppendLine();
+			if (data != null)
+			{
+				s.Append("loops: " + data.numLoopsThisRun + " (record " + data.maxLoops + ", height " + F(data.maxHeight) + ")" + (director.finishLine.activeSelf ? ", finish line at " + F(director.finishLine.transform.position.y) : "") + (Game.instance.looping ? ", looping" : ""));
+			}
 			foreach (Avatar other in UnityEngine.Object.FindObjectsOfType<Avatar>())
 			{
-				s.Append(other.aiControlled ? "  background avatar: (" + F(other.transform.position.x) + ", " + F(other.transform.position.y) + ") launcher " + F(other.rocketLauncher.transform.eulerAngles.z) + " deg, " + other.backgroundRocketPool.GetComponentsInChildren<Rocket>().Length + " rockets" + (other.eaten ? " eaten" : "") : "");
+				s.Append(other.aiControlled ? "  background avatar: " + Pos(other.transform.position) + " launcher " + F(other.rocketLauncher.transform.eulerAngles.z) + " deg, " + other.backgroundRocketPool.GetComponentsInChildren<Rocket>().Length + " rockets" + (other.eaten ? " eaten" : "") : "");
 			}
 			s.AppendLine();
 		}
@@ -166,8 +175,7 @@ public static class Commands
 			s.AppendLine("missions completed this run: " + data.missionsCompleteThisRun.Count);
 			foreach (DailyMission mission in data.missionsCompleteThisRun)
 			{
-				string text = EMLocalizedText.Get(mission.descriptionKey);
-				s.AppendLine("  " + mission.progressKey + ": " + (text.Contains("{") ? string.Format(text, mission.target, mission.progress) : text));
+				s.AppendLine("  " + mission.progressKey + " " + mission.progress + "/" + mission.target);
 			}
 			// Active missions (* achievement, ! complete), as a missions screen would list them.
 			s.Append("active missions:");

@@ -63,12 +63,6 @@ public static class Scenes
 		return box;
 	}
 
-	static T Hazardous<T>(GameObject go, Action<Hazard> flag)
-	{
-		flag(go.AddComponent<Hazard>());
-		return go.GetComponent<T>();
-	}
-
 	static ObjectPool Pool(string name, GameObject prefab)
 	{
 		ObjectPool pool = Make(name, null, typeof(ObjectPool)).GetComponent<ObjectPool>();
@@ -165,7 +159,10 @@ public static class Scenes
 		Menu menu = go.AddComponent<Menu>();
 		menu.blocksGameplay = blocks;
 		menu.requiresBackgroundPanel = true;
-		Label("Title", go.transform, "", titleKey, 200);
+		if (titleKey != null)
+		{
+			Label("Title", go.transform, "", titleKey, 200);
+		}
 		return go;
 	}
 
@@ -184,8 +181,7 @@ public static class Scenes
 
 		GameObject explosion = Prefab("Explosion", typeof(SpriteRenderer), typeof(Animator));
 		ObjectPool blurPool = Pool("MotionBlurPool", Prefab("Ghost", typeof(SpriteRenderer)));
-		GameObject bolt = Prefab("Bolt", typeof(LineRenderer));
-		Pool("LightningPool", bolt);
+		Pool("LightningPool", Prefab("Bolt", typeof(LineRenderer)));
 		GameObject lightningContainer = Make("LightningContainer", null);
 		ObjectPool rockets = Pool("RocketPool", Rocket("Rocket", explosion, true));
 		ObjectPool backgroundRockets = Pool("BackgroundRocketPool", Rocket("BackgroundRocket", explosion, false));
@@ -228,7 +224,8 @@ public static class Scenes
 		// Enemies.
 		Beam beam = MakeBeam();
 		GameObject go = Prefab("Chaser", typeof(Chaser), typeof(MotionBlur));
-		Chaser chaser = Hazardous<Chaser>(go, h => h.isChaser = true);
+		go.AddComponent<Hazard>().isChaser = true;
+		Chaser chaser = go.GetComponent<Chaser>();
 		chaser.chaseSpeed = 30;
 		chaser.beamPrefab = beam;
 		chaser.mainSprite = Sprite("chase_a", go.transform, "chase_a");
@@ -239,7 +236,8 @@ public static class Scenes
 		GameObject chaserPrefab = go;
 
 		go = Prefab("WallShooter", typeof(BeamCannon), typeof(Animator));
-		BeamCannon cannon = Hazardous<BeamCannon>(go, h => h.isWallClimber = true);
+		go.AddComponent<Hazard>().isWallClimber = true;
+		BeamCannon cannon = go.GetComponent<BeamCannon>();
 		cannon.beamPrefab = beam;
 		cannon.variant1Container = Sprite("Variant1", go.transform, "wall_walker_1").gameObject;
 		cannon.variant2Container = Off(Sprite("Variant2", go.transform, "wall_walker_2").gameObject);
@@ -249,15 +247,15 @@ public static class Scenes
 		GameObject wallShooterPrefab = go;
 
 		go = Prefab("EnergyBalls", typeof(EnergyBalls), typeof(Lightning));
-		EnergyBalls balls = Hazardous<EnergyBalls>(go, h => h.isEnergyBall = true);
+		go.AddComponent<Hazard>().isEnergyBall = true;
+		EnergyBalls balls = go.GetComponent<EnergyBalls>();
 		balls.ball1 = Sprite("Ball1", go.transform, "EnergyBall").transform;
 		balls.ball2 = Sprite("Ball2", go.transform, "EnergyBall").transform;
 		balls.energyBeam = Box(Make("EnergyBeam", go.transform), 40, 6);
-		go.GetComponent<Lightning>().lightningPrefab = bolt;
 		GameObject energyBallPrefab = go;
 
 		go = Prefab("SpikeBall", typeof(ConstantRotation));
-		Hazardous<ConstantRotation>(go, h => h.isSpikeBall = true);
+		go.AddComponent<Hazard>().isSpikeBall = true;
 		Sprite("Sprite", go.transform, "SpikeBall");
 		Box(go, 20, 20);
 		GameObject spikeBallPrefab = go;
@@ -296,7 +294,6 @@ public static class Scenes
 		Localized description = Label("Description", go.transform, "", "[MISSION_COMPLETE]").GetComponent<Localized>();
 		description.dataSource = go;
 		go.GetComponent<MissionCompleteDialog>().descriptionLabel = description;
-		go.GetComponent<SimpleDialog>().text = go.transform.Find("Title").GetComponent<Text>();
 		Button("OKButton", go.transform, "[OK]", -200);
 
 		go = MakeMenu(canvas.transform, "MenuDialogOK", true, null, typeof(SimpleDialog));
@@ -310,11 +307,10 @@ public static class Scenes
 		credits.GetComponent<Localized>().updateTime = Localized.LocalizedUpdateTime.Awake;
 		credits.rectTransform.sizeDelta = new Vector2(600, 800);
 		mask.GetComponent<CreditsScroller>().credits = credits;
-		Button("CloseButton", go.transform, null, -250);
 
 		go = MakeMenu(canvas.transform, "MenuCustomize", true, null, typeof(MenuCustomize));
 		MenuCustomize customize = go.GetComponent<MenuCustomize>();
-		customize.title = go.transform.Find("Title").GetComponent<Text>();
+		customize.title = Label("Title", go.transform, "", null, 200);
 		customize.avatar = avatar;
 		customize.gem = Picture("Gem", go.transform, "GemCommon", 0, 160);
 		customize.commonIndicatorSprite = customize.gem.sprite;
@@ -329,14 +325,16 @@ public static class Scenes
 		customize.customizeSelectCellPrefab = UI("Cell", mPrefabs, typeof(Image));
 		customize.characterSelect = Off(UI("CharacterSelect", go.transform));
 		customize.launcherSelect = Off(UI("LauncherSelect", go.transform));
-		ScrollRectSnapper snapper = UI("Viewport", customize.characterSelect.transform, typeof(ScrollRectSnapper)).GetComponent<ScrollRectSnapper>();
-		customize.characterContentRect = snapper.content = (RectTransform)UI("CharacterContent", snapper.transform).transform;
-		customize.characterScrollRectSnapper = snapper;
-		snapper = UI("Viewport", customize.launcherSelect.transform, typeof(ScrollRectSnapper)).GetComponent<ScrollRectSnapper>();
-		customize.launcherContentRect = snapper.content = (RectTransform)UI("LauncherContent", snapper.transform).transform;
-		customize.launcherScrollRectSnapper = snapper;
-		customize.activeCharacterHighlight = Picture("Highlight", customize.characterSelect.transform, "Highlight").transform;
-		customize.activeLauncherHighlight = Picture("Highlight", customize.launcherSelect.transform, "Highlight").transform;
+		// A list: a snapping viewport over its content, and the highlight on the chosen cell.
+		ScrollRectSnapper SelectList(GameObject select, string content, out RectTransform contentRect, out Transform highlight)
+		{
+			ScrollRectSnapper snapper = UI("Viewport", select.transform, typeof(ScrollRectSnapper)).GetComponent<ScrollRectSnapper>();
+			contentRect = snapper.content = (RectTransform)UI(content, snapper.transform).transform;
+			highlight = Picture("Highlight", select.transform, "Highlight").transform;
+			return snapper;
+		}
+		customize.characterScrollRectSnapper = SelectList(customize.characterSelect, "CharacterContent", out customize.characterContentRect, out customize.activeCharacterHighlight);
+		customize.launcherScrollRectSnapper = SelectList(customize.launcherSelect, "LauncherContent", out customize.launcherContentRect, out customize.activeLauncherHighlight);
 		customize.selectButton = Off(Button("SelectButton", go.transform, null, -200));
 		customize.unlockButton = Button("UnlockButton", go.transform, "[UNLOCK]", -250);
 		customize.unlockSmallButton = Off(Button("UnlockSmallButton", go.transform, "[UNLOCK]", -250));

@@ -130,6 +130,9 @@ namespace UnityEngine
 		public string text => Encoding.UTF8.GetString(bytes);
 		public bool isDone => mRequest.IsCompleted;
 
+		// The player loop blocks on the request (at most the 5 s timeout) so the result lands on a fixed frame.
+		internal void Wait() { mRequest.Wait(); }
+
 		public WWW(string url)
 		{
 			this.url = url;
@@ -146,9 +149,9 @@ namespace UnityEngine
 				{
 					uri = new Uri(redirect.TrimEnd('/') + uri.PathAndQuery);
 				}
-				using (HttpResponseMessage response = await mClient.GetAsync(uri))
+				using (HttpResponseMessage response = await mClient.GetAsync(uri).ConfigureAwait(false))
 				{
-					byte[] body = await response.Content.ReadAsByteArrayAsync();
+					byte[] body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
 					if (!response.IsSuccessStatusCode)
 					{
 						error = (int)response.StatusCode + " " + response.ReasonPhrase;
@@ -171,7 +174,7 @@ namespace UnityEngine
 
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
-		public static Object Load(string path, Type type)
+		static Object Load(string path, Type type)
 		{
 			string key = type.Name + ":" + path;
 			if (mLoaded.TryGetValue(key, out Object asset) && asset != null)
@@ -219,7 +222,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool isPlaying { get; private set; }
 
 		public void Play()
@@ -227,7 +229,7 @@ namespace UnityEngine
 			if (clip != null)
 			{
 				isPlaying = true;
-				Console.Out.WriteLine("Audio: play " + clip.name + (loop ? " (loop)" : "") + (mute ? " (muted)" : ""));
+				Console.Out.WriteLine("Audio: play " + clip.name + (loop ? " (loop)" : ""));
 			}
 		}
 
@@ -244,7 +246,7 @@ namespace UnityEngine
 		{
 			if (effect != null)
 			{
-				Console.Out.WriteLine("Audio: effect " + effect.name + (mute ? " (muted)" : ""));
+				Console.Out.WriteLine("Audio: effect " + effect.name);
 			}
 		}
 	}

@@ -43,13 +43,6 @@ namespace UnityEngine
 		internal bool mAwoken, mStarted, mRunning;
 		internal List<Coroutine> mRoutines = new List<Coroutine>();
 
-		internal override void Renew()
-		{
-			base.Renew();
-			mAwoken = mStarted = mRunning = false;
-			mRoutines = new List<Coroutine>();
-		}
-
 		// Runs at once up to the first yield; then resumed each frame after Update.
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{

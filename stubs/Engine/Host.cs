@@ -5,8 +5,6 @@ namespace UnityEngine
 {
 	public static class Host
 	{
-		public static event Action frameEnded;
-
 		public static void RegisterScene(string name, Action build) { PlayerLoop.sScenes[name] = build; }
 
 		// Loads the first scene at once, then sends OnApplicationFocus(true) once, as Unity's player does.
@@ -22,7 +20,6 @@ namespace UnityEngine
 			for (int i = 0; i < frames; i++)
 			{
 				PlayerLoop.Frame();
-				frameEnded?.Invoke();
 			}
 		}
 

@@ -25,7 +25,8 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return !Dead(o); }
 
-		internal virtual void Renew() { mId = ++sNextId; mDead = false; }
+		// A memberwise copy with an identity of its own: assets and engine components, whose state is all in their fields.
+		static Object Shallow(Object o) { Object c = (Object)o.MemberwiseClone(); c.mId = ++sNextId; c.mDead = false; return c; }
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original); }
 		public static void Destroy(Object obj) { PlayerLoop.QueueDestroy(obj, 0f); }
@@ -59,12 +60,7 @@ namespace UnityEngine
 		static Object Clone(Object original)
 		{
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
-			if ((object)src == null)
-			{
-				Object copy = (Object)original.MemberwiseClone();
-				copy.Renew();
-				return copy;
-			}
+			if ((object)src == null) return Shallow(original);
 			sMap = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			sMats = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			GameObject root = Tree(src, null);
@@ -97,8 +93,7 @@ namespace UnityEngine
 			foreach (Component k in g.mComponents)
 			{
 				if (k is Transform) continue;
-				Component n = IsEngine(k) ? (Component)k.MemberwiseClone() : (Component)Activator.CreateInstance(k.GetType(), true);
-				n.Renew();
+				Component n = (Component)(IsEngine(k) ? Shallow(k) : Activator.CreateInstance(k.GetType(), true));
 				n.mGameObject = c;
 				c.mComponents.Add(n);
 				sMap[k] = n;

@@ -122,18 +122,7 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
 
-		public Rigidbody attachedRigidbody
-		{
-			get
-			{
-				for (Transform t = transform; (object)t != null; t = t.mParent)
-				{
-					Rigidbody r = t.mGameObject.GetComponent<Rigidbody>();
-					if ((object)r != null) return r;
-				}
-				return null;
-			}
-		}
+		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 	}
 
 	public class BoxCollider : Collider

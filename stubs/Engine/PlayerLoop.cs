@@ -14,7 +14,6 @@ namespace UnityEngine
 		static double sFixed;
 		static List<(Object obj, double due)> sDestroy = new List<(Object, double)>();
 		static Dictionary<(Type, string), MethodInfo> sMethods = new Dictionary<(Type, string), MethodInfo>();
-		static Dictionary<Type, PropertyInfo> sIsDone = new Dictionary<Type, PropertyInfo>();
 
 		static MethodInfo Method(Type type, string name)
 		{
@@ -56,10 +55,9 @@ namespace UnityEngine
 		{
 			if (g.mDead) return;
 			foreach (Component c in g.mComponents.ToArray())
-				if (c is MonoBehaviour b && !b.mAwoken && !b.mDead && !sLoading && g.activeInHierarchy) { b.mAwoken = true; Call(b, "Awake"); }
-			foreach (Component c in g.mComponents.ToArray())
 			{
 				if (!(c is MonoBehaviour b) || b.mDead) continue;
+				if (!b.mAwoken && !sLoading && g.activeInHierarchy) { b.mAwoken = true; Call(b, "Awake"); }
 				bool active = g.activeInHierarchy, run = b.mAwoken && b.mEnabled && active;
 				if (!active) b.StopAllCoroutines();
 				if (run == b.mRunning) continue;
@@ -123,18 +121,12 @@ namespace UnityEngine
 			EndOfFrame();
 		}
 
-		// A yielded Coroutine waits until it ends; an object with a bool isDone (WWW) until that is true; anything else one frame.
+		// A yielded Coroutine waits until it ends; a WWW is waited for here, so it resumes the next frame; anything else one frame.
 		static bool Blocked(object wait)
 		{
-			if (wait == null) return false;
 			if (wait is Coroutine c) return !c.mDone;
-			Type t = wait.GetType();
-			if (!sIsDone.TryGetValue(t, out PropertyInfo p))
-			{
-				p = t.GetProperty("isDone", BindingFlags.Instance | BindingFlags.Public);
-				sIsDone[t] = p = p != null && p.PropertyType == typeof(bool) ? p : null;
-			}
-			return p != null && !(bool)p.GetValue(wait);
+			if (wait is WWW w) w.Wait();
+			return false;
 		}
 
 		// Steps a coroutine to its next yield; a yielded IEnumerator runs as a nested coroutine.

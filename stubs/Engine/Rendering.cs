@@ -12,11 +12,7 @@ namespace UnityEngine
 		public int sortingOrder { get; set; }
 
 		// The renderer's own copy, made on first use as in Unity.
-		public Material material
-		{
-			get => mMaterial ?? (mMaterial = new Material());
-			set => mMaterial = value;
-		}
+		public Material material => mMaterial ?? (mMaterial = new Material());
 
 		// Inside the main camera's view, from the renderer's position.
 		public bool isVisible
@@ -60,7 +56,6 @@ namespace UnityEngine
 				}
 				return mMesh;
 			}
-			set => mMesh = value;
 		}
 	}
 
@@ -71,7 +66,6 @@ namespace UnityEngine
 		public Vector3[] vertices { get; set; } = new Vector3[0];
 		public int[] triangles { get; set; } = new int[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
-		public Color[] colors { get; set; } = new Color[0];
 		public int vertexCount => vertices.Length;
 
 		public Mesh()
@@ -83,7 +77,6 @@ namespace UnityEngine
 			vertices = (Vector3[])source.vertices.Clone();
 			triangles = (int[])source.triangles.Clone();
 			uv = (Vector2[])source.uv.Clone();
-			colors = (Color[])source.colors.Clone();
 		}
 
 		public void Clear()
@@ -91,7 +84,6 @@ namespace UnityEngine
 			vertices = new Vector3[0];
 			triangles = new int[0];
 			uv = new Vector2[0];
-			colors = new Color[0];
 		}
 	}
 
@@ -120,17 +112,13 @@ namespace UnityEngine
 	{
 		Vector3[] mPositions = new Vector3[0];
 
-		public Color startColor { get; private set; } = Color.white;
-		public Color endColor { get; private set; } = Color.white;
-		public float startWidth { get; private set; } = 1;
-		public float endWidth { get; private set; } = 1;
 		public int positionCount => mPositions.Length;
 
 		public void SetVertexCount(int count) => Array.Resize(ref mPositions, Math.Max(0, count));
 		public void SetPosition(int index, Vector3 position) => mPositions[index] = position;
 		public Vector3 GetPosition(int index) => mPositions[index];
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+		public void SetColors(Color start, Color end) { }
+		public void SetWidth(float start, float end) { }
 	}
 
 	public class ParticleSystem : Component
