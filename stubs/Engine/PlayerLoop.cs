@@ -162,8 +162,9 @@ namespace UnityEngine
 		{
 			for (int pass = 0; pass < 100; pass++)
 			{
-				List<Object> due = new List<Object>();
-				sDestroy.RemoveAll(d => d.due <= Time.sTime + 1e-6 && Add(due, d.obj));
+				Predicate<(Object obj, double due)> isDue = d => d.due <= Time.sTime + 1e-6;
+				List<Object> due = sDestroy.FindAll(isDue).ConvertAll(d => d.obj);
+				sDestroy.RemoveAll(isDue);
 				if (due.Count == 0) break;
 				foreach (Object o in due) Kill(o);
 			}
@@ -175,8 +176,6 @@ namespace UnityEngine
 				LoadNow(scene);
 			}
 		}
-
-		static bool Add(List<Object> list, Object o) { list.Add(o); return true; }
 
 		static void Kill(Object o)
 		{
