@@ -174,6 +174,7 @@ public class BeamCannon : MonoBehaviour {
 			mExitTime += Time.deltaTime;
 			if (mExitTime > 1f) {
 				Destroy(gameObject);
+				enabled = false;
 				// Leaving without being destroyed counts toward the "Pacifist" mission.
 				DailyMissionRegistry.instance.RegisterProgress("Pacifist", 1);
 			}

@@ -185,6 +185,9 @@ public class Chaser : MonoBehaviour {
 			mExitTime += Time.fixedDeltaTime;
 			if (mExitTime > 1f) {
 				Destroy(gameObject);
+				// Destroy waits for the end of the frame; disabled, no further physics step of this
+				// frame counts the exit again.
+				enabled = false;
 				DailyMissionRegistry.instance.RegisterProgress("Pacifist", 1);
 			}
 		}

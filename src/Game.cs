@@ -249,8 +249,8 @@ public class Game : MonoBehaviour
                 GameData.kRareCost = int.Parse(components[2]);
                 GameData.kRerollCost = int.Parse(components[3]);
                 GameData.kVideoReward = int.Parse(components[4]);
-                GameData.kDifficultyCap = float.Parse(components[5]);
-                GameData.kDifficultyIncrease = float.Parse(components[6]);
+                GameData.kDifficultyCap = float.Parse(components[5], System.Globalization.CultureInfo.InvariantCulture);
+                GameData.kDifficultyIncrease = float.Parse(components[6], System.Globalization.CultureInfo.InvariantCulture);
                 GameData.kKukuUnlocked = (int.Parse(components[7]) == 1);
                 
                 // The ninth field is optional, so an eight-field response parses without test

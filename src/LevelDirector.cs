@@ -221,7 +221,7 @@ public class LevelDirector : MonoBehaviour {
 	{
 		if (Input.GetKeyDown (KeyCode.S))
 		{
-			Application.CaptureScreenshot ("~/Desktop/screenshot" + mScreenshotIndex + ".png");
+			Application.CaptureScreenshot (System.IO.Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.Desktop), "screenshot" + mScreenshotIndex + ".png"));
 			mScreenshotIndex++;
 		}
 	}

@@ -17,8 +17,8 @@ public class Lightning : MonoBehaviour
 	private Transform mLightningContainer;
 	
 	/// <summary>
-	/// mLines and mBolts are filled together, but only mLines is pruned on expiry; mBolts keeps
-	/// every spawned object so OnDestroy can hand back whatever is still pooled.
+	/// mLines and mBolts are filled and pruned together, so OnDestroy hands back only the bolts
+	/// still in use.
 	/// </summary>
 	private List<LightningLine> mLines = new List<LightningLine>(1024);
 	private List<GameObject> mBolts = new List<GameObject>(1024);
@@ -92,6 +92,7 @@ public class Lightning : MonoBehaviour
 			if (Time.unscaledTime > line.creationTime + line.lifetime)
 			{
 				line.lineRenderer.gameObject.GetComponent<PoolableObject>().ReturnToPool();
+				mBolts.Remove(line.lineRenderer.gameObject);
 			}
 		}
 

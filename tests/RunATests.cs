@@ -172,7 +172,10 @@ public class RunATests
 			float d = Vector3.Distance(c.transform.position, a.transform.position);
 			Assert.True(beams == 3 || f < 100 || d > 45 && d < 140);
 			last = b;
+			// While it leaves, slow frames: two physics steps each.
+			Time.timeScale = beams == 3 ? 2f : 1f;
 		}
+		Time.timeScale = 1f;
 		Assert.True(c == null && beams == 3 && vertices > 200 && Harness.Mission("Pacifist").progress == 1);
 
 		GameData.instance.scoreMultiplier = 2;

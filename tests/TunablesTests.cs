@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
@@ -60,10 +61,14 @@ public class TunablesTests
 	[Fact]
 	public void ServedLineSetsClampsAndTestMode()
 	{
+		// On a device whose locale writes decimals with a comma.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		using (TunablesServer.Serve("300 3000 20000 1500 150 2.0 0.003 1 1"))
 		{
 			Assert.DoesNotContain(kLog, TunablesServer.StartGame());
 		}
+		CultureInfo.CurrentCulture = culture;
 		Assert.Equal((300, 3000, 20000, 1500, 150), (GameData.kCommonCost, GameData.kUncommonCost, GameData.kRareCost, GameData.kRerollCost, GameData.kVideoReward));
 		Assert.Equal((2f, 0.003f, true), (GameData.kDifficultyCap, GameData.kDifficultyIncrease, GameData.kKukuUnlocked));
 		Assert.Equal((50200, true), (GameData.instance.coins, DailyMission.testMode));
