@@ -359,7 +359,7 @@ public class Avatar : MonoBehaviour
 		{
 			float distance = 20.0f;
 			Vector3 offset = new Vector3(Random.Range(-distance, distance), Random.Range(-distance, distance));
-			GameObject explosion = Instantiate(explosionPrefab) as GameObject;
+			GameObject explosion = Instantiate(explosionPrefab);
 			explosion.transform.position = transform.position + offset;
 			explosion.GetComponent<Animator>().speed = 0.35f + Random.Range(0.0f, 0.9f);
 		}

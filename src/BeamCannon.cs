@@ -200,7 +200,7 @@ public class BeamCannon : MonoBehaviour {
 	/// </summary>
 	private void OnChildAnimationFinished(string str) {
 		SoundManager.instance.PlayEffect("Laser1");
-		Beam beam = (Beam)Instantiate(beamPrefab);
+		Beam beam = Instantiate(beamPrefab);
 		beam.name = "Beam";
 		beam.transform.localScale = new Vector3 (Mathf.Sign(transform.localScale.x), 1f, 1f);
 		float beamY = 10f;

@@ -227,7 +227,7 @@ public class Chaser : MonoBehaviour {
 	private void FireBeam() {
 		mStartedFirePrep = false;
 		mAlerting = false;
-		Beam beam = (Beam)Instantiate(beamPrefab);
+		Beam beam = Instantiate(beamPrefab);
 		beam.name = "Beam";
 		beam.transform.position = transform.position;
 		beam.transform.parent = transform;

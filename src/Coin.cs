@@ -6,7 +6,7 @@ public class Coin : MonoBehaviour {
 	
 	private void OnTriggerEnter(Collider collider) {
 		if (collider.name == "Avatar") {
-			GameObject collected = (GameObject)Instantiate(collectedPrefab);
+			GameObject collected = Instantiate(collectedPrefab);
 			collected.transform.parent = transform.parent;
 			collected.transform.position = transform.position;
 			

@@ -433,7 +433,7 @@ public class LevelDirector : MonoBehaviour {
 			float randomHeight = Random.Range (avatar.transform.position.y + mSpawnOffset, avatar.transform.position.y + mSpawnOffset + 200.0f);
 			if (i != emptyZone)
 			{
-				GameObject newSpikeBall = (GameObject)Instantiate (spikeBallPrefab);
+				GameObject newSpikeBall = Instantiate (spikeBallPrefab);
 				newSpikeBall.transform.parent = enemyContainer.transform;
 				newSpikeBall.transform.position = new Vector3 (basePosition, randomHeight, 0.0f);
 				newSpikeBall.transform.rotation = Quaternion.Euler (0.0f, 0.0f, Random.Range (0, 360.0f));
@@ -607,7 +607,7 @@ public class LevelDirector : MonoBehaviour {
 			}
 		}
 		
-		GameObject newChaser = (GameObject)Instantiate (chaserPrefab);
+		GameObject newChaser = Instantiate (chaserPrefab);
 		newChaser.transform.parent = enemyContainer.transform;
 		newChaser.transform.position = new Vector3 (xrandom, avatar.transform.position.y + mSpawnOffset * offsetMul, 0);
 		// Looks the pool up by name on every spawn, so an object named MotionBlurPool with an
@@ -760,7 +760,7 @@ public class LevelDirector : MonoBehaviour {
 	
 	private BeamCannon SpawnWallShooter (int horizontalSide, int verticalSide)
 	{
-		GameObject wallShooter = (GameObject)Instantiate (wallShooterPrefab);
+		GameObject wallShooter = Instantiate (wallShooterPrefab);
 		wallShooter.transform.parent = enemyContainer.transform;
 		Vector3 shooterPosition = avatar.transform.position + Vector3.up * mSpawnOffset;
 		// Left cannons sit at x -160 and right ones at x 160. Right ones are mirrored with a
@@ -779,8 +779,8 @@ public class LevelDirector : MonoBehaviour {
 		string nextItem = RandomItemUsingCounter (mProbabilityTableEnergyBall);
 		
 		if (nextItem == "energyball1") {
-			EnergyBalls energyBall1 = ((GameObject)Instantiate (energyBallPrefab)).GetComponent<EnergyBalls> ();
-			EnergyBalls energyBall2 = ((GameObject)Instantiate (energyBallPrefab)).GetComponent<EnergyBalls> ();
+			EnergyBalls energyBall1 = Instantiate (energyBallPrefab).GetComponent<EnergyBalls> ();
+			EnergyBalls energyBall2 = Instantiate (energyBallPrefab).GetComponent<EnergyBalls> ();
 			energyBall1.transform.parent = enemyContainer.transform;
 			energyBall2.transform.parent = enemyContainer.transform;
 			energyBall1.transform.position = new Vector3 (-90, avatar.transform.position.y + mSpawnOffset);
@@ -793,9 +793,9 @@ public class LevelDirector : MonoBehaviour {
 				SpawnRandomCoinPrefab (new Vector3 (0, avatar.transform.position.y + mSpawnOffset), false, false);
 			} 
 		} else if (nextItem == "energyball2") {
-			EnergyBalls energyBall1 = ((GameObject)Instantiate (energyBallPrefab)).GetComponent<EnergyBalls> ();
-			EnergyBalls energyBall2 = ((GameObject)Instantiate (energyBallPrefab)).GetComponent<EnergyBalls> ();
-			EnergyBalls energyBall3 = ((GameObject)Instantiate (energyBallPrefab)).GetComponent<EnergyBalls> ();
+			EnergyBalls energyBall1 = Instantiate (energyBallPrefab).GetComponent<EnergyBalls> ();
+			EnergyBalls energyBall2 = Instantiate (energyBallPrefab).GetComponent<EnergyBalls> ();
+			EnergyBalls energyBall3 = Instantiate (energyBallPrefab).GetComponent<EnergyBalls> ();
 			
 			energyBall1.transform.parent = enemyContainer.transform;
 			energyBall2.transform.parent = enemyContainer.transform;
@@ -812,7 +812,7 @@ public class LevelDirector : MonoBehaviour {
 			} 
 		} else if (nextItem == "energyball3") {
 			// Balls in middle
-			EnergyBalls energyBall1 = ((GameObject)Instantiate (energyBallPrefab)).GetComponent<EnergyBalls> ();
+			EnergyBalls energyBall1 = Instantiate (energyBallPrefab).GetComponent<EnergyBalls> ();
 			energyBall1.transform.parent = enemyContainer.transform;
 			energyBall1.transform.position = new Vector3 (0, avatar.transform.position.y + mSpawnOffset);
 			energyBall1.SetupInitialPositions (EnergyBalls.EnergyBallInitialOrientation.Horizontal, 110);
@@ -822,7 +822,7 @@ public class LevelDirector : MonoBehaviour {
 			energyBall1.StartSpinMovement (spinSpeed * spinSign);
 		} else if (nextItem == "energyball4") {
 			// Balls spinning horizontal
-			EnergyBalls energyBall1 = ((GameObject)Instantiate (energyBallPrefab)).GetComponent<EnergyBalls> ();
+			EnergyBalls energyBall1 = Instantiate (energyBallPrefab).GetComponent<EnergyBalls> ();
 			energyBall1.transform.parent = enemyContainer.transform;
 			energyBall1.transform.position = new Vector3 (-90, avatar.transform.position.y + mSpawnOffset);
 			energyBall1.SetupInitialPositions (EnergyBalls.EnergyBallInitialOrientation.Horizontal, 50);
@@ -832,7 +832,7 @@ public class LevelDirector : MonoBehaviour {
 			energyBall1.StartSpinMovement (spinSpeed * spinSign);
 			
 			
-			EnergyBalls energyBall2 = ((GameObject)Instantiate (energyBallPrefab)).GetComponent<EnergyBalls> ();
+			EnergyBalls energyBall2 = Instantiate (energyBallPrefab).GetComponent<EnergyBalls> ();
 			energyBall2.transform.parent = enemyContainer.transform;
 			energyBall2.transform.position = new Vector3 ( 90, avatar.transform.position.y + mSpawnOffset);
 			energyBall2.SetupInitialPositions (EnergyBalls.EnergyBallInitialOrientation.Horizontal, 50);
@@ -843,30 +843,30 @@ public class LevelDirector : MonoBehaviour {
 		
 		} else if (nextItem == "energyball5") {
 			// Balls in middle
-			EnergyBalls energyBall1 = ((GameObject)Instantiate (energyBallPrefab)).GetComponent<EnergyBalls> ();
+			EnergyBalls energyBall1 = Instantiate (energyBallPrefab).GetComponent<EnergyBalls> ();
 			energyBall1.transform.parent = enemyContainer.transform;
 			energyBall1.transform.position = new Vector3 (0, avatar.transform.position.y + mSpawnOffset);
 			energyBall1.SetupInitialPositions (EnergyBalls.EnergyBallInitialOrientation.Horizontal, 280);
 			energyBall1.StartExpandContractMovement (5.0f, 1.0f, 100);
 		} else if (nextItem == "energyball6") {
 			// Balls at edges
-			EnergyBalls energyBall1 = ((GameObject)Instantiate (energyBallPrefab)).GetComponent<EnergyBalls> ();
+			EnergyBalls energyBall1 = Instantiate (energyBallPrefab).GetComponent<EnergyBalls> ();
 			energyBall1.transform.parent = enemyContainer.transform;
 			energyBall1.transform.position = new Vector3 (-110, avatar.transform.position.y + mSpawnOffset);
 			energyBall1.SetupInitialPositions (EnergyBalls.EnergyBallInitialOrientation.RandomOrientation, 85);
 			
-			EnergyBalls energyBall2 = ((GameObject)Instantiate (energyBallPrefab)).GetComponent<EnergyBalls> ();
+			EnergyBalls energyBall2 = Instantiate (energyBallPrefab).GetComponent<EnergyBalls> ();
 			energyBall2.transform.parent = enemyContainer.transform;
 			energyBall2.transform.position = new Vector3 ( 110, avatar.transform.position.y + mSpawnOffset);
 			energyBall2.SetupInitialPositions (EnergyBalls.EnergyBallInitialOrientation.RandomOrientation, 85);
 		} else if (nextItem == "energyball7") {
-			EnergyBalls energyBall = ((GameObject)Instantiate (energyBallPrefab)).GetComponent<EnergyBalls> ();
+			EnergyBalls energyBall = Instantiate (energyBallPrefab).GetComponent<EnergyBalls> ();
 			energyBall.transform.parent = enemyContainer.transform;
 			energyBall.transform.position = new Vector3 (Random.Range (-110.0f, 110.0f), avatar.transform.position.y + mSpawnOffset);
 			energyBall.SetupInitialPositions (EnergyBalls.EnergyBallInitialOrientation.RandomOrientation, 80);
 		}
 		else if (nextItem == "energyball8") {
-			EnergyBalls energyBall = ((GameObject)Instantiate (energyBallPrefab)).GetComponent<EnergyBalls> ();
+			EnergyBalls energyBall = Instantiate (energyBallPrefab).GetComponent<EnergyBalls> ();
 			energyBall.transform.parent = enemyContainer.transform;
 			energyBall.transform.position = new Vector3 (Random.Range (-110.0f, 110.0f), avatar.transform.position.y + mSpawnOffset);
 			energyBall.SetupInitialPositions (EnergyBalls.EnergyBallInitialOrientation.RandomOrientation, 80);

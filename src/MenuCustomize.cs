@@ -137,7 +137,7 @@ public class MenuCustomize : MonoBehaviour
 		{
 			UnlockableData.UnlockableItem item = items[i];
 			// Create new
-			GameObject obj = (GameObject)Instantiate(customizeSelectCellPrefab);
+			GameObject obj = Instantiate(customizeSelectCellPrefab);
 			obj.GetComponent<Image>().sprite = item.sprite;
 			obj.GetComponent<Image>().SetNativeSize();
 			obj.transform.SetParent(container);

@@ -21,7 +21,7 @@ public class ObjectPool : MonoBehaviour
 		GameObject obj = mObjects.Find(o => !o.activeSelf);
 		if(obj == null)
 		{
-			obj = (GameObject)Instantiate(prefab);
+			obj = Instantiate(prefab);
 			PoolableObject poolable = obj.GetComponent<PoolableObject>();
 			if(poolable == null)
 			{

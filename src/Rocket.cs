@@ -41,7 +41,7 @@ public class Rocket : MonoBehaviour
 			return;
 		}
 		Rocket owner = rocket.transform.GetComponentInParent<Rocket>();
-		GameObject explosion = (GameObject)Instantiate(owner.explosionPrefab);
+		GameObject explosion = Instantiate(owner.explosionPrefab);
 		explosion.transform.position = owner.transform.position;
 		Destroy(explosion, 1.0f);
 		SoundManager.instance.PlayEffect("Explosion");
