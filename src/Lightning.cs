@@ -45,7 +45,7 @@ public class Lightning : MonoBehaviour
 		}
 
 		mLightningPool = GameObject.Find("LightningPool").GetComponent<ObjectPool>();
-		mLightningContainer = GameObject.Find("LightningContainer").transform;;
+		mLightningContainer = GameObject.Find("LightningContainer").transform;
     }
 
 	private void OnDestroy()
