@@ -263,9 +263,9 @@ public class Avatar : MonoBehaviour
 			mAIShootDirection = Quaternion.Euler(0,0,Random.Range(-15.0f, 15.0f)) * mAIShootDirection;
 			// A one-pixel offset from the avatar's screen point is enough, since only the
 			// direction matters to PointRocketLauncher.
-			Vector3 screenBottomCenter = mCamera.WorldToScreenPoint(transform.position) + mAIShootDirection;
+			Vector3 aimScreenPoint = mCamera.WorldToScreenPoint(transform.position) + mAIShootDirection;
 			
-			PointRocketLauncher(screenBottomCenter);
+			PointRocketLauncher(aimScreenPoint);
 		}
 	}
 

@@ -80,10 +80,7 @@ public class BeamCannon : MonoBehaviour {
 			mWarningLineTimer = 0;
 			mWarningLineWidth = 1;
 		} else {
-			Color c1 = new Color(227f / 255f, 221f / 255f, 23f / 255f);
-			Color c2 = new Color(244f / 255f, 171f / 255f, 0 / 255f);
-			Color c3 = new Color(244f / 255f, 50f / 255f, 29f / 255f);
-			Color wl = c3;
+			Color lineColor = new Color(244f / 255f, 50f / 255f, 29f / 255f);
 			// Flash speeds up as the shot nears: 4x below 1.5 s of lock, 8x below 0.75 s, 12x
 			// while prepping.
 			float lineTimerMultiplier = 2f;
@@ -98,11 +95,11 @@ public class BeamCannon : MonoBehaviour {
 			mWarningLineWidth = Mathf.Max(1f, Mathf.Min(2.5f, mWarningLineWidth + EnemyTime.deltaTime * 0.5f));
 			// Alpha swings between 0.25 and 1.0; sin = -1 gives 0.25, sin = 1 gives 1.0.
 			float lineAlpha = (Mathf.Sin(mWarningLineTimer * Mathf.PI) + 1f) / 2f * (0.75f) + (0.25f);
-			wl.a = lineAlpha;
+			lineColor.a = lineAlpha;
 			LineRenderer lr = warningLines[0].GetComponent<LineRenderer>();
 			LineRenderer lr2 = warningLines[1].GetComponent<LineRenderer>();
-			lr.SetColors(wl, wl);
-			lr2.SetColors(wl, wl);
+			lr.SetColors(lineColor, lineColor);
+			lr2.SetColors(lineColor, lineColor);
 			lr.SetWidth(mWarningLineWidth, mWarningLineWidth);
 			lr2.SetWidth(mWarningLineWidth, mWarningLineWidth);
 		}
@@ -128,11 +125,11 @@ public class BeamCannon : MonoBehaviour {
 			mAnimator.Play ("wall_walker_idle");
 		}
 		
-		float s = 0.05f;
+		float trackingRate = 0.05f;
 		// Tracking slows from 5% to 1% of the gap per step while firing or after the lock ends, so
 		// the cannon nearly holds its aim.
 		if (Firing() || mLockTimer < 0f) {
-			s = 0.01f;
+			trackingRate = 0.01f;
 		}
 		
 		// Captured on the first step, not in Start, so a position set after spawn is used as the
@@ -148,7 +145,7 @@ public class BeamCannon : MonoBehaviour {
 			float distance = vector.magnitude;
 			vector.Normalize();
 			// Only y follows the target; x stays fixed to the wall.
-			mStartPosition.y += vector.y * distance * s;
+			mStartPosition.y += vector.y * distance * trackingRate;
 			mMovementTimer += EnemyTime.fixedDeltaTime;
 			// The sine bob is added on top of the tracked base, so the bob never moves the base
 			// itself.
@@ -166,11 +163,11 @@ public class BeamCannon : MonoBehaviour {
 				mExitPosition = transform.position + pos * 200f;
 			}
 			Vector3 toExitPosition = mExitPosition - transform.position;
-			float e = toExitPosition.magnitude;
+			float exitDistance = toExitPosition.magnitude;
 			toExitPosition.Normalize();
 			// Moves 1.5 times the remaining gap per second, easing out; the object is destroyed
 			// after 1 s no matter how far it got.
-			transform.position += (toExitPosition * e * Time.deltaTime * 1.5f);
+			transform.position += (toExitPosition * exitDistance * Time.deltaTime * 1.5f);
 			mExitTime += Time.deltaTime;
 			if (mExitTime > 1f) {
 				Destroy(gameObject);

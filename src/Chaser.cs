@@ -90,10 +90,7 @@ public class Chaser : MonoBehaviour {
 			mWarningLineWidth = 1;
 		} else {
 			float lineTimerMultiplier = 2f;
-			Color c1 = new Color(227f / 255f, 221f / 255f, 23f / 255f);
-			Color c2 = new Color(244f / 255f, 171f / 255f, 0 / 255f);
-			Color c3 = new Color(244f / 255f, 50f / 255f, 29f / 255f);
-			Color wl = c3;
+			Color lineColor = new Color(244f / 255f, 50f / 255f, 29f / 255f);
 			if (mFireTimer < 0.75f) {
 				lineTimerMultiplier = 8f;
 			} else if (mFireTimer < 1.5f) {
@@ -102,8 +99,8 @@ public class Chaser : MonoBehaviour {
 			mWarningLineTimer += EnemyTime.deltaTime * lineTimerMultiplier;
 			mWarningLineWidth = Mathf.Max(1f, Mathf.Min(2.5f, mWarningLineWidth + EnemyTime.deltaTime * 0.5f));
 			float lineAlpha = (Mathf.Sin(mWarningLineTimer * Mathf.PI) + 1f) / 2f * (0.75f) + (0.25f);
-			wl.a = lineAlpha;
-			lr.SetColors(wl, wl);
+			lineColor.a = lineAlpha;
+			lr.SetColors(lineColor, lineColor);
 			lr.SetWidth(mWarningLineWidth, mWarningLineWidth);
 		}
 	}
@@ -138,9 +135,9 @@ public class Chaser : MonoBehaviour {
 		
 		// Hover adds 0–50 to a 55–80 base, giving a distance from the avatar between 55 and 130.
 		float hover = (UnityEngine.Mathf.Sin((Time.time + mHoverTimeOffset) * mHoverRate) + 1f) / 2f * 50f;
-		float th = mTargetHover + hover;
+		float hoverDistance = mTargetHover + hover;
 		
-		Vector3 target = mAvatar.transform.position + mTargetDirection * th;
+		Vector3 target = mAvatar.transform.position + mTargetDirection * hoverDistance;
 		Vector3 toTarget = target - transform.position;
 		
 		float dist = toTarget.magnitude;
@@ -148,25 +145,25 @@ public class Chaser : MonoBehaviour {
 		
 		// Speed grows with half the distance and is clamped to 1–3x chaseSpeed; for example, a
 		// distance of 4 gives 2x.
-		float mm = chaseSpeed * Mathf.Pow (dist / 2f, 1f);
+		float speed = chaseSpeed * Mathf.Pow (dist / 2f, 1f);
 		float max = 3f;
 		
-		if (mm < chaseSpeed) {
-			mm = chaseSpeed;
+		if (speed < chaseSpeed) {
+			speed = chaseSpeed;
 		} 
 		
-		if (mm > chaseSpeed * max) {
-			mm = chaseSpeed * max;
+		if (speed > chaseSpeed * max) {
+			speed = chaseSpeed * max;
 		}
 		
 		// Speed is doubled when the chaser falls more than 50 units below the avatar, so it can
 		// catch up.
 		if (transform.position.y + 50f < mAvatar.transform.position.y) {
-			mm = mm * 2f;
+			speed = speed * 2f;
 		}
 	
 		if (!Leaving()) {
-			transform.position = transform.position + to * mm * EnemyTime.fixedDeltaTime;
+			transform.position = transform.position + to * speed * EnemyTime.fixedDeltaTime;
 		} else {
 			if (UnityEngine.Mathf.Approximately(mExitPosition.magnitude, 0f)) {
 				Vector3 pos = Vector3.left;
@@ -178,10 +175,10 @@ public class Chaser : MonoBehaviour {
 				mExitPosition = transform.position + pos * 300f;
 			}
 			Vector3 toExitPosition = mExitPosition - transform.position;
-			float e = toExitPosition.magnitude;
+			float exitDistance = toExitPosition.magnitude;
 			toExitPosition.Normalize();
 			// Uses Time.deltaTime while the timer below uses fixedDeltaTime.
-			transform.position += (toExitPosition * e * Time.deltaTime * 2f);
+			transform.position += (toExitPosition * exitDistance * Time.deltaTime * 2f);
 			mExitTime += Time.fixedDeltaTime;
 			if (mExitTime > 1f) {
 				Destroy(gameObject);
@@ -192,24 +189,23 @@ public class Chaser : MonoBehaviour {
 			}
 		}
 		
-		Vector2 v1 = new Vector2(transform.position.x, transform.position.y);
-		Vector2 v2 = new Vector2(mAvatar.transform.position.x, mAvatar.transform.position.y);
+		Vector2 chaserPosition = new Vector2(transform.position.x, transform.position.y);
+		Vector2 avatarPosition = new Vector2(mAvatar.transform.position.x, mAvatar.transform.position.y);
 		
 		// Minus 90° because the sprite's forward axis is +y.
-		float angle = Mathf.Atan2(v1.y - v2.y, v1.x - v2.x) * Mathf.Rad2Deg - 90.0f;
+		float angle = Mathf.Atan2(chaserPosition.y - avatarPosition.y, chaserPosition.x - avatarPosition.x) * Mathf.Rad2Deg - 90.0f;
 		
-		Quaternion q1 = transform.rotation;
-		Quaternion q2 = Quaternion.Euler(0f, 0f, angle);
+		Quaternion currentRotation = transform.rotation;
+		Quaternion targetRotation = Quaternion.Euler(0f, 0f, angle);
 		
 		float multiplier = 1f;
 		// Turn rate doubles when more than 45° off target; the wrap-around at 0/360 also triggers
 		// this.
-		if (Mathf.Abs (q1.eulerAngles.z - q2.eulerAngles.z) > 45f) {
+		if (Mathf.Abs (currentRotation.eulerAngles.z - targetRotation.eulerAngles.z) > 45f) {
 			multiplier = 2f;
 		}
 		
-		Quaternion q3 = UnityEngine.Quaternion.RotateTowards(q1, q2, 13f * Time.fixedDeltaTime * EnemyTime.multiplier * multiplier);
-		transform.rotation = q3;
+		transform.rotation = UnityEngine.Quaternion.RotateTowards(currentRotation, targetRotation, 13f * Time.fixedDeltaTime * EnemyTime.multiplier * multiplier);
 		
 		// The fire countdown runs only while visible or in prep, so chasers do not fire from off
 		// screen.

@@ -111,10 +111,10 @@ public class LevelDirector : MonoBehaviour {
 		mSpawnCounters.Add("energyball", 100);
 
 		// Initialize camera position
-		Vector3 avatarPos = Camera.main.transform.position;
+		Vector3 cameraPos = Camera.main.transform.position;
 		// Only y is copied, so the camera keeps its scene x and z.
-		avatarPos.y = avatar.transform.position.y;
-		Camera.main.transform.position = avatarPos;
+		cameraPos.y = avatar.transform.position.y;
+		Camera.main.transform.position = cameraPos;
 		mPreviousAvatarY = avatar.transform.position.y;
 
 		// Adjust camera according to aspect ratio
@@ -373,8 +373,8 @@ public class LevelDirector : MonoBehaviour {
 				}
 			}
 			
-			Vector3 avatarPos = avatar.transform.position + Vector3.up * mSpawnOffset;
-			float distance = Vector3.Distance (enemyPos, avatarPos);
+			Vector3 spawnPos = avatar.transform.position + Vector3.up * mSpawnOffset;
+			float distance = Vector3.Distance (enemyPos, spawnPos);
 			
 			if (distance < 80)
 			{
