@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class RunBTests
+public class HazardTests
 {
 	static Color Dark(Avatar a) => a.deathScreenDarkener.GetComponent<SpriteRenderer>().material.color;
 

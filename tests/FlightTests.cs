@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class RunATests
+public class FlightTests
 {
 	static void Tap(Avatar a, float dx, float dy, int frames)
 	{
